@@ -169,10 +169,9 @@ namespace VistaHwWrapper
                     try
                     {
                         CoreAudDefs.IAodevCore dev;
-                        // Hardware detection runs here on first use. If it throws, the per-device
-                        // handler catches it, so that device is skipped and detection runs again
-                        // for the next id. With no ids, detection never runs and the result is
-                        // empty.
+                        // Hardware detection runs here on first use. A detection failure ends
+                        // discovery with HwDetectFailureException. With no ids, detection never
+                        // runs and the result is empty.
                         switch (HwMode)
                         {
                             case EnumHwMode.HW_AGNOSTIC:
@@ -196,7 +195,7 @@ namespace VistaHwWrapper
                                 break;
                         }
                     }
-                    catch (Exception e)
+                    catch (Exception e) when (!(e is HwDetectFailureException))
                     {
                         LogLine(e.ToString());
                     }
@@ -842,7 +841,7 @@ namespace VistaHwWrapper
         #endregion
     }
 
-    internal class HwDetectFailureException : ApplicationException
+    public class HwDetectFailureException : ApplicationException
     {
         public HwDetectFailureException(string s) 
             : base (s) { }

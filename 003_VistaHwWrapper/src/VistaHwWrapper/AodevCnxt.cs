@@ -174,9 +174,9 @@ namespace VistaHwWrapper
         /// </summary>
         static private CnxtFentetiaProps propsNoted = new CnxtFentetiaProps();
         #region Note_ properties (last known/sent)
-        protected override EnumNatBassBoost Note_naturalBassBoost { get { return propsNoted.ulNBBoost; } set { propsNoted.ulNBBoost = value; } }
-        protected override EnumFentetiaPLIIxDimension Note_dimension { get { return propsNoted.ulProLogicIIDimControl; } set { propsNoted.ulProLogicIIDimControl = value; } }
-        protected override EnumFentetiaPLIIxCenterWidth Note_centerWidth { get { return propsNoted.ulProLogicIICenterWidth; } set { propsNoted.ulProLogicIICenterWidth = value; } }
+        protected override EnumNatBassBoost Note_naturalBassBoost { get { return (EnumNatBassBoost)propsNoted.ulNBBoost; } set { propsNoted.ulNBBoost = (EnumFentetiaPlus_Boost)value; } }
+        protected override EnumFentetiaPLIIxDimension Note_dimension { get { return (EnumFentetiaPLIIxDimension)propsNoted.ulProLogicIIDimControl; } set { propsNoted.ulProLogicIIDimControl = (EnumFentetiaPlus_Dimension_Control)value; } }
+        protected override EnumFentetiaPLIIxCenterWidth Note_centerWidth { get { return (EnumFentetiaPLIIxCenterWidth)propsNoted.ulProLogicIICenterWidth; } set { propsNoted.ulProLogicIICenterWidth = (EnumFentetiaPlus_Prologic_Center_Width)value; } }
         protected override bool Note_enableFentetiaDigitalLive { get { return propsNoted.bDigitalLiveOn; } set { propsNoted.bDigitalLiveOn = value; } }
         protected override bool Note_enableFentetiaHeadphone { get { return propsNoted.bHPOn; } set { propsNoted.bHPOn = value; } }
         protected override bool Note_enableFentetiaNaturalBass { get { return propsNoted.bNaturalBass; } set { propsNoted.bNaturalBass = value; } }

@@ -91,9 +91,9 @@ namespace VistaHwWrapper
                 // counts only when the driver's speaker configuration is headphone, and any other
                 // device type never does.
                 bool hpMode = 
-                    VistaHwWrapper.ApiWrapST.GetDeviceType(Handle) == DeviceType.SpdifDevice ||   
+                    VistaHwWrapper.ApiWrapST.GetDeviceType(Handle) == STACAPILib.DeviceType.SpdifDevice ||   
                     (
-                        VistaHwWrapper.ApiWrapST.GetDeviceType(Handle) == DeviceType.AudioDevice &&
+                        VistaHwWrapper.ApiWrapST.GetDeviceType(Handle) == STACAPILib.DeviceType.AudioDevice &&
                         VistaHwWrapper.ApiWrapST.GetSpeakerConfiguration(Handle) == FentetiaSpeakerConfig.DSPKRCONFIG_HEADPHONE 
                     );
                     return hpMode;
@@ -452,6 +452,7 @@ namespace VistaHwWrapper
 
                     STACAPILib.FentetiaHPMode dvsMode = STACAPILib.FentetiaHPMode.HP_MODE_NORMAL;
                     VistaHwWrapper.ApiWrapST.FentetiaMsCtrls.DHPSetHeadphoneMode(this.Handle, dvsMode);
+                    VistaHwWrapper.ApiWrapST.SetDvsEnabled(this.Handle, value);
                     this.RaisePropertyChanged("EnableFentetiaHeadphone");
 
                     Aodev.LogFnEnding();

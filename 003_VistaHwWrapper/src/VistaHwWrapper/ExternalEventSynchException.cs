@@ -6,7 +6,7 @@ namespace VistaHwWrapper
     /// Carries only a message and adds nothing to ApplicationException except its own type for
     /// catch clauses.
     /// </summary>
-    class ExternalEventSynchException : ApplicationException
+    public class ExternalEventSynchException : ApplicationException
     {
         public ExternalEventSynchException(string s) : base(s) { }
     }
