@@ -1,5 +1,3 @@
-using Microsoft.MediaCenter.UI;
-
 namespace DhtWmc.Code
 {
     /// <summary>

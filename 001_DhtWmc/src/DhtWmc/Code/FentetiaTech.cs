@@ -1,3 +1,4 @@
+using BindableObjectDemo;
 using CoreAudDefs;
 using System.Reflection;
 using System.ComponentModel;

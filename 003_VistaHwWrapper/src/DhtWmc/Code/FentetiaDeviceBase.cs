@@ -40,6 +40,16 @@ namespace DhtWmc.Code
         {
             get { return core; }
         }
+
+        /// <summary>
+        /// As an IAodevCore this device raises its core's changes; the PropertyChanged of its base
+        /// is the user interface's.
+        /// </summary>
+        event System.ComponentModel.PropertyChangedEventHandler IAodevCore.PropertyChanged
+        {
+            add { core.PropertyChanged += value; }
+            remove { core.PropertyChanged -= value; }
+        }
         
         public string LogoImageString
         {
