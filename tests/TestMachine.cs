@@ -38,6 +38,13 @@ static class TestMachine
         if (noHardware)
             SetRegistry(Registry.LocalMachine, "HwMode", 0);
         Aodev.Reset();
+        // The drivers of a new machine hold no settings yet.
+        foreach (string store in new[] { "RtkApoApiLib.RtkDriver, RtkApoApiLib", "STACAPILib.StDevice, STACAPILib", "CnxtSprc.CnxtSpruceApi, CnxtSprc" })
+            foreach (FieldInfo field in Type.GetType(store).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+            {
+                (field.GetValue(null) as System.Collections.IDictionary)?.Clear();
+                (field.GetValue(null) as System.Collections.IList)?.Clear();
+            }
         FieldInfo hwMode = typeof(Aodev).GetField("hwMode", BindingFlags.NonPublic | BindingFlags.Static);
         hwMode.SetValue(null, Enum.Parse(hwMode.FieldType, "NotDetected"));
         Aodev.PlatformAtLeastFentetiaHomeTheaterOverride = true;

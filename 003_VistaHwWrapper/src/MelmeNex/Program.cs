@@ -141,9 +141,10 @@ namespace MelmeNex
                 if (args.Contains("-setupInstallPath"))
                 {
                     LogLine("Setting up install path");
-                    // Stores this executable's full path as InstallPath; a failed write, such as
-                    // missing access rights, is logged and startup continues.
-                    Aodev.RegKeyDefault.SetValue("InstallPath", Application.ExecutablePath, RegistryValueKind.String);
+                    // Stores this executable's full path as InstallPath, through a key opened for
+                    // writing; a failed write, such as missing access rights, is logged and startup
+                    // continues.
+                    Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Fentetia\Fentetia Control Center").SetValue("InstallPath", Application.ExecutablePath, RegistryValueKind.String);
                 }
             }
             catch (Exception ex)

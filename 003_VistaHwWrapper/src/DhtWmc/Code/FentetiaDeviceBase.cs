@@ -269,7 +269,7 @@ namespace DhtWmc.Code
         /// </summary>
         public string StateImageString
         {
-            // The checks run in order: headphones first, then S/PDIF (or HDMI when Aodev treats it
+            // The checks run in order: headphones first, then speakers (or HDMI when Aodev treats it
             // like speakers), then Fentetia Digital Live. If none match, the empty string is logged
             // and returned.
             get
@@ -279,8 +279,8 @@ namespace DhtWmc.Code
                 if (Core.IsHeadphones)
                     img = GetHeadphoneImage();
 
-                // SPDIF, or HDMI treated like speakers
-                else if (EnumAodevType.Spdif == Core.DeviceType
+                // Speakers, or HDMI treated like speakers
+                else if (EnumAodevType.Speakers == Core.DeviceType
                     || (EnumAodevType.Hdmi == Core.DeviceType && Aodev.TreatHdmiLikeSpeakers))
                     img = GetSpeakerImage();
 
@@ -483,7 +483,7 @@ namespace DhtWmc.Code
                 
                 if (Core.IsHeadphones)
                     d = @"FentetiaHpOffNatBassOff";
-                else if (EnumAodevType.Spdif == Core.DeviceType ||
+                else if (EnumAodevType.Speakers == Core.DeviceType ||
                     (EnumAodevType.Hdmi == Core.DeviceType && Aodev.TreatHdmiLikeSpeakers))
                 {
                     switch (Core.SpeakerMode)

@@ -303,11 +303,11 @@ namespace Zentalia.GenericControls
                 return true;
             }
 
-            // Example with margins 0..179 and range 0..100: width 180, step 1.8. Value 50 gives
-            // (int)(1.8*49) + (int)0.9 = 88. Value 100 gives 178. Value 0 gives -1, which is
-            // clamped to 0.
-            var v1 = (double)width / (double)rangeMax;
-            var left = (int)(v1 * (v - 1.0f)) + (int)mTrackballLeft;
+            // The track holds one span per value, as GetSliderPosition reads it, and the thumb goes
+            // to the middle of its value's span. Example with margins 0..179 and range 0..6: width
+            // 180, step 180/7 = 25.7. Value 3 gives (int)(25.7*3) + (int)12.9 = 89.
+            var v1 = (double)width / (double)(rangeMax + 1);
+            var left = (int)(v1 * v) + (int)mTrackballLeft;
             left += (int)(v1 / 2.0f);              // plus the radius of the slider image
             if (left < mTrackballLeft)
                 left = mTrackballLeft;
@@ -345,7 +345,7 @@ namespace Zentalia.GenericControls
             if (percentInt > 0.95)
                 percentInt = 1.0f;
 
-            var value = Math.Max(mMinimum, (int)(percentInt * range));
+            var value = Math.Min(mMaximum, Math.Max(mMinimum, (int)(percentInt * range)));
             return (value);
         }
 
