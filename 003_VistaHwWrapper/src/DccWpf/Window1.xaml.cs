@@ -9,7 +9,6 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using System.Windows.Media;
 using System.Windows.Data;
-using System.Windows.Effects;
 using System.Windows.Input;
 using DhtWmc.Code;
 using VistaHwWrapper;
@@ -48,12 +47,14 @@ namespace DccWpf
             {
                 Aodev.LogLine("ExternalEventSynchException");
                 Close();
+                return;
             }
             catch (VistaHwWrapper.HwDetectFailureException)
             {
                 Aodev.LogLine("HwDetectFailureException");
                 MessageBox.Show(SH.MsgAudioDriverError);
                 Close();
+                return;
             }
             catch (System.Exception e)
             {
@@ -61,10 +62,11 @@ namespace DccWpf
                 Aodev.LogLine(e.ToString() + e.StackTrace);
                 MessageBox.Show(SH.MsgInternalError + " " + SH.MsgExiting);
                 Close();
+                return;
             }
 
-            // This is a static assignment, so it refers to the most recently constructed window.
-            // It runs even after the constructor's error handlers have called Close.
+            // DeviceState looks its pictures up through this window. Not reached once the
+            // constructor's error handlers have closed the window.
             DeviceState.MyResourceFinder = this;
 
             int renderTier = (RenderCapability.Tier >> 16);

@@ -7,7 +7,6 @@ using CoreAudDefs;
 using CoreAudLib;
 using DccWpf;
 using DhtWmc.Code;
-using FentetiaVistaControls;
 using VistaHwWrapper;
 using System.Windows.Documents;
 using System.Collections.ObjectModel;
@@ -263,9 +262,10 @@ namespace DhtWmc.Code
                 return;
 
             mAlreadyQueuedVolumeAdjustment = true;
-            // The notification is queued on the deferred helper instead of being raised inside the
-            // audio event callback.
+            // The notifications are queued on the deferred helper instead of being raised inside the
+            // audio event callback. Volume is what the volume brush, which also shows mute, reads.
             myDeferredInvokeHelper.BeginInvoke(new dlgtRaiseProp(RaisePropertyChanged), new object[] { "VolumePercent" });
+            myDeferredInvokeHelper.BeginInvoke(new dlgtRaiseProp(RaisePropertyChanged), new object[] { "Volume" });
             mAlreadyQueuedVolumeAdjustment = false;
         }
 

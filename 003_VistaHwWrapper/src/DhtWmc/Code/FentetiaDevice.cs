@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DhtWmc.ValueConverters;
 using System.ComponentModel;
 using CoreAudDefs;
 using DhtWmcRes;
-using SurroundUtilities.Prefs;
-using SurroundUtilities;
 
 namespace DhtWmc.Code
 {
