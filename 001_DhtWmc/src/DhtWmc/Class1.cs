@@ -84,6 +84,18 @@ namespace DhtWmc
             }
         }
 
+        // Set by the first driver error dialog, so later failures show none.
+        private static bool driverErrorShown;
+
+        public static void ShowAudioDriverError()
+        {
+            if (!driverErrorShown && _host != null)
+            {
+                driverErrorShown = true;
+                _host.MediaCenterEnvironment.Dialog(DhtWmcRes.SH.MsgAudioDriverError, "", DialogButtons.Ok, 5, true);
+            }
+        }
+
         public static AddInHost Host
         {
             get

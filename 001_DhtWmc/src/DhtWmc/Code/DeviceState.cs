@@ -526,7 +526,16 @@ namespace DhtWmc.Code
 
             Aodev.Reset();
 
-            pCores = Aodev.AllDevices;
+            try
+            {
+                pCores = Aodev.AllDevices;
+            }
+            catch (HwDetectFailureException)
+            {
+                // No driver family answered: the user is told once, and the page fails as before.
+                Class1.ShowAudioDriverError();
+                throw;
+            }
 
             // The new wrappers are built completely before the bound list is cleared.
             List<FentetiaDevice> fentetiaDevices = new List<FentetiaDevice>(pCores.Length);
