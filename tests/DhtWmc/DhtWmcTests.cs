@@ -306,15 +306,16 @@ public class DhtWmcTests
         DeviceStateWmc model = new DeviceStateWmc();
         File.WriteAllLines(TestMachine.EndpointsFile, new[] { TestMachine.Speakers71, TestMachine.Headphones, TestMachine.Spdif });
         WaitFor(() => model.Endpoints.Count == 3);
-        File.WriteAllLines(TestMachine.EndpointsFile, new[] { TestMachine.Speakers71, TestMachine.Spdif });
+        File.WriteAllLines(TestMachine.EndpointsFile, new[] { TestMachine.Headphones, TestMachine.Spdif });
         WaitFor(() => model.Endpoints.Count == 2);
-        Assert.Equal(new[] { SH.Title_Speakers_7_1, SH.Title_SPDIF }, Titles(model.Endpoints));
+        Assert.Equal(new[] { SH.Title_HeadPhones, SH.Title_SPDIF }, Titles(model.Endpoints));
+        Assert.Equal(new[] { SH.TechFentetiaHP, SH.TechFentetiaNatBass }, Titles(model.Technologies));
 
         SliderCode volume = Slider(model, EnumSliderCodeProperty.VolumePercent, 100);
         List<string> raised = Raised(volume);
         FromOutside(() => new CoreAud().SetVolume("spdif", 0.2f));
         Assert.Empty(raised);
-        FromOutside(() => new CoreAud().SetVolume("spk71", 0.456f));
+        FromOutside(() => new CoreAud().SetVolume("hp", 0.456f));
         Assert.Contains("SliderPos", raised);
         Assert.Equal(46, volume.SliderPos);
     }

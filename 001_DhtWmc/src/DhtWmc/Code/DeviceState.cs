@@ -549,6 +549,8 @@ namespace DhtWmc.Code
             }
 
             endpoints.Clear();
+            // The new device objects are selected afresh, so that every control moves to them.
+            selectedIndex = -1;
 
             int ii = 0;
             foreach (FentetiaDevice dd in fentetiaDevices)

@@ -471,6 +471,8 @@ namespace DhtWmc.Code
                 dd.PropertyChanged += new PropertyChangedEventHandler(dd_PropertyChanged);
             }
             endpoints.Clear();
+            // The new device objects are selected afresh, so that every control moves to them.
+            selectedIndex = -1;
             int i=0;
             foreach (var dd in newDeviceList)
             {
