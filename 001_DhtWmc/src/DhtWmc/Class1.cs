@@ -92,7 +92,7 @@ namespace DhtWmc
             if (!driverErrorShown && _host != null)
             {
                 driverErrorShown = true;
-                _host.MediaCenterEnvironment.Dialog(DhtWmcRes.SH.MsgAudioDriverError, "", DialogButtons.Ok, 5, true);
+                _host.MediaCenterEnvironment.Dialog(DhtWmcRes.SH.MsgAudioDriverError, DhtWmcRes.SH.AppTitle, DialogButtons.Ok, 5, true);
             }
         }
 
