@@ -200,10 +200,7 @@ namespace MelmeNex
         private void LoadEndpoints()
         {
             string selectedId = current == null ? null : current.Id;
-            if (current != null)
-            {
-                ((IAodevCore)current).PropertyChanged -= Core_PropertyChanged;
-            }
+            Select(null);
             Aodev.Reset();
             endpoints = Aodev.AllDevices.Select(core => new Endpoint(core)).ToList();
             lstEndpoints.Items.Clear();
@@ -213,7 +210,6 @@ namespace MelmeNex
             {
                 index = Math.Max(0, endpoints.FindIndex(e => e.IsDefaultRenderDevice));
             }
-            current = null;
             if (endpoints.Count > 0)
             {
                 lstEndpoints.SelectedIndex = index;
@@ -230,16 +226,27 @@ namespace MelmeNex
             {
                 return;
             }
-            if (current != null)
-            {
-                ((IAodevCore)current).PropertyChanged -= Core_PropertyChanged;
-            }
-            current = endpoints[lstEndpoints.SelectedIndex];
-            ((IAodevCore)current).PropertyChanged += Core_PropertyChanged;
+            Select(endpoints[lstEndpoints.SelectedIndex]);
             current.DimensionFocused = current.ShowDimension;
             current.NaturalBassBoostFocused = !current.ShowDimension;
             panelEndpoints.Visible = false;
             RefreshAll();
+        }
+
+        /// <summary>
+        /// Makes the endpoint the selected one, whose changes the controls follow.
+        /// </summary>
+        private void Select(Endpoint endpoint)
+        {
+            if (current != null)
+            {
+                ((IAodevCore)current).PropertyChanged -= Core_PropertyChanged;
+            }
+            current = endpoint;
+            if (current != null)
+            {
+                ((IAodevCore)current).PropertyChanged += Core_PropertyChanged;
+            }
         }
 
         private void ToggleEndpointList()
@@ -287,10 +294,7 @@ namespace MelmeNex
             }
             CoreAudEvents.OnDeviceConfigChanged -= OnDeviceConfigChanged;
             CoreAudEvents.OnDeviceVolumeOrMuteChanged -= CoreAudEvents_OnDeviceVolumeOrMuteChanged;
-            if (current != null)
-            {
-                ((IAodevCore)current).PropertyChanged -= Core_PropertyChanged;
-            }
+            Select(null);
         }
         #endregion
 
