@@ -266,6 +266,7 @@ namespace DhtWmc.Code
             // audio event callback. Volume is what the volume brush, which also shows mute, reads.
             myDeferredInvokeHelper.BeginInvoke(new dlgtRaiseProp(RaisePropertyChanged), new object[] { "VolumePercent" });
             myDeferredInvokeHelper.BeginInvoke(new dlgtRaiseProp(RaisePropertyChanged), new object[] { "Volume" });
+            myDeferredInvokeHelper.BeginInvoke(new dlgtRaiseProp(RaisePropertyChanged), new object[] { "Mute" });
             mAlreadyQueuedVolumeAdjustment = false;
         }
 
@@ -445,6 +446,7 @@ namespace DhtWmc.Code
             RaisePropertyChanged("CenterWidthFocused");
             RaisePropertyChanged("NaturalBassBoostFocused");
             RaisePropertyChanged("Volume");
+            RaisePropertyChanged("Mute");
             RaisePropertyChanged("VolumePercent");
             UpdateTechImage();
         }
