@@ -158,6 +158,7 @@ public class MelmeNexTests
             if (!exited)
                 melmeNex.Kill();
             Assert.True(exited, "MelmeNex " + arguments + " did not exit");
+            Assert.Equal(0, melmeNex.ExitCode);
             return output.Result;
         }
     }
@@ -169,6 +170,8 @@ public class MelmeNexTests
         Assert.DoesNotContain("Simulating DSR", RunMelmeNex("-ps -dsr"));
 
         TestMachine.Use("rtk", TestMachine.Stereo, TestMachine.Speakers71, TestMachine.Headphones);
+        IAodevCore stereo = Aodev.AllDevices[0], headphones = Aodev.AllDevices[2];
+        stereo.EnableFentetiaSoundSpaceExpander = stereo.EnableFentetiaNaturalBass = headphones.EnableFentetiaHeadphone = true;
         string trayFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(trayFolder);
         File.Copy("/bin/sleep", Path.Combine(trayFolder, "DhtTray"));
@@ -182,11 +185,19 @@ public class MelmeNexTests
             Assert.Equal(new[] { "Speakers (Test Stereo)", "Headphones (Test)", "Speakers (Test Stereo)" },
                 Regex.Matches(output, "Setting Fentetia Enabled = False on device: (.*)").Cast<Match>().Select(m => m.Groups[1].Value.Trim()));
         }
-        // Mono keeps the registry as this process first read it, so the value is read afresh in a
-        // new application domain.
+        Assert.False(stereo.EnableFentetiaSoundSpaceExpander || stereo.EnableFentetiaNaturalBass || headphones.EnableFentetiaHeadphone);
+        // Mono keeps the registry as this process first read it, so the value is read afresh, and
+        // taken away again, in a new application domain.
         AppDomain fresh = AppDomain.CreateDomain("registry");
-        fresh.DoCallBack(() => AppDomain.CurrentDomain.SetData("InstallPath",
-            Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Fentetia\Fentetia Control Center").GetValue("InstallPath")));
+        fresh.DoCallBack(() =>
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Fentetia\Fentetia Control Center", true))
+            {
+                AppDomain.CurrentDomain.SetData("InstallPath", key.GetValue("InstallPath"));
+                key.DeleteValue("InstallPath");
+                key.Flush();
+            }
+        });
         Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MelmeNex.exe"), fresh.GetData("InstallPath"));
         AppDomain.Unload(fresh);
         TestMachine.Use("rtk");
@@ -238,7 +249,7 @@ public class MelmeNexTests
     [Fact]
     public void SlidersSetTheDeviceByMouseAndKeyboardAndFollowIt()
     {
-        TestMachine.Use("rtk", TestMachine.Speakers71);
+        TestMachine.Use("rtk", TestMachine.Speakers71, TestMachine.Headphones);
         MainForm form = Open();
         MainFormCtrls ctrls = Ctrls(form);
         IAodevCore device = Aodev.AllDevices[0];
@@ -270,6 +281,15 @@ public class MelmeNexTests
         driver.Initialize(device.Id);
         driver.SetDimension(4 + 5);
         Assert.Equal(5, dimension.SliderPosition);
+
+        // A click on the track itself; another endpoint and back: the thumb shows the device's value.
+        typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+            .Invoke(dimension, new object[] { new MouseEventArgs(MouseButtons.Left, 1, dimension.Width - 5, 50, 0) });
+        Assert.Equal(EnumFentetiaPLIIxDimension.DIMENSION_PLUS_3, device.Dimension);
+        ListBox list = Find<ListBox>(ctrls, "lstEndpoints");
+        list.SelectedIndex = 1;
+        list.SelectedIndex = 0;
+        Assert.Equal(6, dimension.SliderPosition);
         ctrls.btnClose_Click(null, EventArgs.Empty);
     }
 
@@ -315,6 +335,9 @@ public class MelmeNexTests
         ctrls.MainFormCtrls_KeyDown(form, new KeyEventArgs(Keys.Up));
         Assert.Equal(4 / 7f, device.Volume, 3);
         Assert.Equal(Colour("Volume_4"), volume());
+        new CoreAud().SetVolume(device.Id, 1);
+        Assert.Empty(MessageBoxes(() => ctrls.MainFormCtrls_KeyDown(form, new KeyEventArgs(Keys.Up))));
+        Assert.Equal(1, device.Volume);
 
         Find<Button>(ctrls, "btnVolume").PerformClick();
         Assert.True(device.Mute);
@@ -383,11 +406,12 @@ public class MelmeNexTests
         form.Location = new Point(form.Left + 30, form.Top + 20);
         Assert.Equal(form.Location, ctrls.Location);
 
-        Unplug(TestMachine.Speakers71);
+        // The driver stops answering.
+        Environment.SetEnvironmentVariable("FENTETIA_DRIVER", null);
         List<string> boxes = MessageBoxes(() =>
         {
-            ctrls.MainFormCtrls_KeyDown(form, new KeyEventArgs(Keys.Up));
-            ctrls.MainFormCtrls_KeyDown(form, new KeyEventArgs(Keys.Up));
+            Find<CheckBox>(ctrls, "Pl2x").Checked = true;
+            Find<CheckBox>(ctrls, "FentetiaNaturalBass").Checked = true;
         });
         Assert.Equal(new[] { SH.MsgAudioDriverError }, boxes);
 

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Win32;
 using VistaHwWrapper;
@@ -21,7 +23,33 @@ static class TestMachine
     public const string Headphones = "hp; Headphones (Test); Headphones; 2; no";
     public const string Spdif = "spdif; Digital Output (Test); Spdif; 2; no";
 
+    const string ProgramKey = @"SOFTWARE\Fentetia\Fentetia Control Center";
+
     public static string EndpointsFile { get; private set; }
+
+    /// <summary>
+    /// When the test run ends, the program's registry values are put back as they were before it.
+    /// </summary>
+    static TestMachine()
+    {
+        foreach (RegistryKey hive in new[] { Registry.LocalMachine, Registry.CurrentUser })
+        {
+            Dictionary<string, object> before;
+            using (RegistryKey key = hive.OpenSubKey(ProgramKey))
+                before = key == null ? new Dictionary<string, object>() : key.GetValueNames().ToDictionary(n => n, n => key.GetValue(n));
+            AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+            {
+                using (RegistryKey key = hive.CreateSubKey(ProgramKey))
+                {
+                    foreach (string name in key.GetValueNames())
+                        key.DeleteValue(name);
+                    foreach (KeyValuePair<string, object> value in before)
+                        key.SetValue(value.Key, value.Value);
+                    key.Flush();
+                }
+            };
+        }
+    }
 
     /// <summary>
     /// A null driver with noHardware set is the no-hardware mode (registry HwMode = 0).
@@ -29,7 +57,10 @@ static class TestMachine
     public static void Use(string driver, bool noHardware, params string[] endpoints)
     {
         Environment.SetEnvironmentVariable("FENTETIA_DRIVER", driver);
-        EndpointsFile = Path.Combine(Path.GetTempPath(), "endpoints-" + Guid.NewGuid().ToString("N") + ".txt");
+        // The drivers of a new machine hold no settings yet.
+        string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "machine-" + Guid.NewGuid().ToString("N"))).FullName;
+        Environment.SetEnvironmentVariable("FENTETIA_DRIVER_SETTINGS", folder);
+        EndpointsFile = Path.Combine(folder, "endpoints.txt");
         File.WriteAllLines(EndpointsFile, endpoints);
         Environment.SetEnvironmentVariable("COREAUD_ENDPOINTS", EndpointsFile);
         foreach (string name in new[] { "HwMode", "PlaybackMode", "LoggingMode", "Version", "DccLang", "InstallPath" })
@@ -38,13 +69,6 @@ static class TestMachine
         if (noHardware)
             SetRegistry(Registry.LocalMachine, "HwMode", 0);
         Aodev.Reset();
-        // The drivers of a new machine hold no settings yet.
-        foreach (string store in new[] { "RtkApoApiLib.RtkDriver, RtkApoApiLib", "STACAPILib.StDevice, STACAPILib", "CnxtSprc.CnxtSpruceApi, CnxtSprc" })
-            foreach (FieldInfo field in Type.GetType(store).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-            {
-                (field.GetValue(null) as System.Collections.IDictionary)?.Clear();
-                (field.GetValue(null) as System.Collections.IList)?.Clear();
-            }
         FieldInfo hwMode = typeof(Aodev).GetField("hwMode", BindingFlags.NonPublic | BindingFlags.Static);
         hwMode.SetValue(null, Enum.Parse(hwMode.FieldType, "NotDetected"));
         Aodev.PlatformAtLeastFentetiaHomeTheaterOverride = true;
@@ -63,7 +87,7 @@ static class TestMachine
     /// </summary>
     public static void SetRegistry(RegistryKey hive, string name, object value)
     {
-        using (RegistryKey key = hive.CreateSubKey(@"SOFTWARE\Fentetia\Fentetia Control Center"))
+        using (RegistryKey key = hive.CreateSubKey(ProgramKey))
         {
             if (value == null)
                 key.DeleteValue(name, false);

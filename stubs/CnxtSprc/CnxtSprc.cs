@@ -1,12 +1,14 @@
 // Stand-in for CnxtSprc, the interface of the CNXT driver family's audio effects. There is no such
-// driver here: the settings of each endpoint are kept in memory, and each write is reported through
-// the endpoint API as the driver's property store does. Every call fails unless FENTETIA_DRIVER
+// driver here: the settings of each endpoint are kept for the machine (Machine.Settings), and each
+// write is reported through the endpoint API as the driver's property store does. Every call fails unless FENTETIA_DRIVER
 // names this family (cnxt). The driver is a new one, which keeps settings per endpoint, on the Home
 // Theater platform.
 namespace CnxtSprc
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
+    using System.Reflection;
     using CoreAudDefs;
     using CoreAudLib;
 
@@ -66,7 +68,6 @@ namespace CnxtSprc
     {
         private static readonly Guid PropertySet = new Guid("D4EF3098-C967-4a4e-B219-ACB6DA1DC373");
         private const uint PropsPid = 4;
-        private static readonly Dictionary<string, CnxtFentetiaProps> driver = new Dictionary<string, CnxtFentetiaProps>();
 
         public EnumCnxtDriverVersion GetDriverVersion()
         {
@@ -90,21 +91,16 @@ namespace CnxtSprc
         public void GetFentetiaProps2(string id, CnxtFentetiaProps props)
         {
             CnxtFentetiaProps p = Of(id);
-            lock (driver)
-            {
-                p.CopySettings(props);
-                props.bIsHPMode = p.bIsHPMode;
-                props.uFentetiaPlatform = p.uFentetiaPlatform;
-            }
+            p.CopySettings(props);
+            props.bIsHPMode = p.bIsHPMode;
+            props.uFentetiaPlatform = p.uFentetiaPlatform;
         }
 
         public void SetFentetiaProps2(string id, CnxtFentetiaProps props)
         {
             CnxtFentetiaProps p = Of(id);
-            lock (driver)
-            {
-                props.CopySettings(p);
-            }
+            props.CopySettings(p);
+            Machine.SaveSettings("cnxt", id, typeof(CnxtFentetiaProps).GetFields().ToDictionary(f => f.Name, f => f.GetValue(p).ToString()));
             CoreAudEvents.RaiseDevicePropertyChanged(id, new PropKey { Fmtid = PropertySet, Pid = PropsPid });
         }
 
@@ -112,12 +108,13 @@ namespace CnxtSprc
         {
             Machine.RequireDriver("cnxt");
             new CoreAud().GetDeviceFormFactor(id);
-            lock (driver)
+            CnxtFentetiaProps p = new CnxtFentetiaProps();
+            foreach (KeyValuePair<string, string> setting in Machine.Settings("cnxt", id))
             {
-                if (!driver.ContainsKey(id))
-                    driver[id] = new CnxtFentetiaProps();
-                return driver[id];
+                FieldInfo f = typeof(CnxtFentetiaProps).GetField(setting.Key);
+                f.SetValue(p, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, setting.Value) : bool.Parse(setting.Value));
             }
+            return p;
         }
     }
 }

@@ -2,7 +2,8 @@
 // Windows audio service here: the render endpoints of this machine are listed in a plain text file
 // (COREAUD_ENDPOINTS names it, else endpoints.txt beside this assembly), one a line:
 //     id; friendly name; form factor (Speakers, Headphones, Spdif, Hdmi); channels; default (yes/no)
-// Editing the file plugs and unplugs endpoints. Volume and mute are kept per endpoint in memory.
+// Editing the file plugs and unplugs endpoints. Volume and mute are kept per endpoint in memory. The
+// driver stand-ins keep their settings through Machine.Settings, in a file of each family.
 // Events are raised on the thread that caused them.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("RtkApoApiLib")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("STACAPILib")]
@@ -108,9 +109,14 @@ namespace CoreAudLib
             return Machine.Find(id).Volume;
         }
 
+        /// <summary>
+        /// A level outside 0..1 is refused, as Windows refuses it (E_INVALIDARG).
+        /// </summary>
         public void SetVolume(string id, float volume)
         {
-            Machine.Find(id).Volume = Math.Max(0f, Math.Min(1f, volume));
+            if (volume < 0f || volume > 1f)
+                throw new ArgumentException("The level is outside 0..1.", "volume");
+            Machine.Find(id).Volume = volume;
             CoreAudEvents.RaiseDeviceVolumeOrMuteChanged(id);
         }
 
@@ -211,11 +217,13 @@ namespace CoreAudLib
         private static void Reload(string file)
         {
             List<Endpoint> old, now;
+            string oldDefault;
             lock (sync)
             {
                 if (file != loadedFile)
                     return;
                 old = endpoints;
+                oldDefault = old.Where(e => e.IsDefault).Select(e => e.Id).FirstOrDefault();
                 try
                 {
                     now = Read(file, old);
@@ -231,12 +239,12 @@ namespace CoreAudLib
             foreach (Endpoint e in old.Where(o => !now.Any(n => n.Id == o.Id)))
                 CoreAudEvents.RaiseDeviceConfigChanged(false, e.Id);
             Endpoint def = now.FirstOrDefault(e => e.IsDefault);
-            if (def != null && !old.Any(o => o.IsDefault && o.Id == def.Id))
+            if (def != null && def.Id != oldDefault)
                 CoreAudEvents.RaiseDefaultDeviceChanged(def.Id);
         }
 
         /// <summary>
-        /// An endpoint that was there before keeps its volume and mute.
+        /// An endpoint that was there before keeps its volume and mute, and is updated in place.
         /// </summary>
         private static List<Endpoint> Read(string file, List<Endpoint> before)
         {
@@ -264,6 +272,45 @@ namespace CoreAudLib
         {
             if (!string.Equals(Environment.GetEnvironmentVariable("FENTETIA_DRIVER"), family, StringComparison.OrdinalIgnoreCase))
                 throw new COMException("Class not registered (" + family + " driver)", unchecked((int)0x80040154));
+        }
+
+        /// <summary>
+        /// The settings that a driver family keeps for an endpoint of this machine, by name. Each
+        /// family keeps them in one plain text file, driver-family.txt in the folder that
+        /// FENTETIA_DRIVER_SETTINGS names, else in the temp folder, one line an endpoint:
+        ///     id; name=value; name=value ...
+        /// Only the family's own driver reads them.
+        /// </summary>
+        public static Dictionary<string, string> Settings(string family, string id)
+        {
+            string line = SettingLines(family).FirstOrDefault(l => l.Split(';')[0] == id) ?? id;
+            return line.Split(';').Skip(1).Select(f => f.Trim().Split('=')).ToDictionary(f => f[0], f => f[1]);
+        }
+
+        /// <summary>
+        /// Replaces the endpoint's settings in the family's file.
+        /// </summary>
+        public static void SaveSettings(string family, string id, Dictionary<string, string> settings)
+        {
+            lock (sync)
+            {
+                string line = string.Join("; ", new[] { id }.Concat(settings.Select(s => s.Key + "=" + s.Value)));
+                File.WriteAllLines(SettingsFile(family), SettingLines(family).Where(l => l.Split(';')[0] != id).Concat(new[] { line }).ToArray());
+            }
+        }
+
+        private static string[] SettingLines(string family)
+        {
+            RequireDriver(family);
+            lock (sync)
+            {
+                return File.Exists(SettingsFile(family)) ? File.ReadAllLines(SettingsFile(family)) : new string[0];
+            }
+        }
+
+        private static string SettingsFile(string family)
+        {
+            return Path.Combine(Environment.GetEnvironmentVariable("FENTETIA_DRIVER_SETTINGS") ?? Path.GetTempPath(), "driver-" + family + ".txt");
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for RtkApoApiLib, the COM interface of the RTK driver family's audio effects. There is
-// no such driver here: the settings of each endpoint are kept in memory, and each write is reported
-// through the endpoint API as the driver's property store does. Every object fails to start unless
+// no such driver here: the settings of each endpoint are kept for the machine (Machine.Settings), and
+// each write is reported through the endpoint API as the driver's property store does. Every object fails to start unless
 // FENTETIA_DRIVER names this family (rtk).
 namespace RtkApoApiLib
 {
@@ -69,37 +69,24 @@ namespace RtkApoApiLib
         public const uint Dimension = 4, CenterWidth = 5, PrologicIIx = 8, Headphone = 12,
             SoundSpaceExpander = 15, NatureBass = 16, NatureBassBoost = 17;
 
-        private static readonly Dictionary<string, Dictionary<uint, uint>> settings =
-            new Dictionary<string, Dictionary<uint, uint>>();
-
         public static string Open(string id)
         {
             Machine.RequireDriver("rtk");
             new CoreAud().GetDeviceFormFactor(id);
-            lock (settings)
-            {
-                if (!settings.ContainsKey(id))
-                    settings[id] = new Dictionary<uint, uint> { { Dimension, 7 } };
-            }
             return id;
         }
 
         public static uint Get(string id, uint pid)
         {
-            lock (settings)
-            {
-                uint value;
-                settings[id].TryGetValue(pid, out value);
-                return value;
-            }
+            string value;
+            return Machine.Settings("rtk", id).TryGetValue(pid.ToString(), out value) ? uint.Parse(value) : pid == Dimension ? 7u : 0u;
         }
 
         public static void Set(string id, uint pid, uint value, uint reportedPid)
         {
-            lock (settings)
-            {
-                settings[id][pid] = value;
-            }
+            Dictionary<string, string> settings = Machine.Settings("rtk", id);
+            settings[pid.ToString()] = value.ToString();
+            Machine.SaveSettings("rtk", id, settings);
             CoreAudEvents.RaiseDevicePropertyChanged(id, new PropKey { Fmtid = PropertySet, Pid = reportedPid });
         }
 

@@ -1,11 +1,13 @@
 // Stand-in for STACAPILib, the COM interface of the ST driver family's audio effects. There is no
-// such driver here: the settings of each endpoint are kept in memory by its driver handle, and each
-// write is reported through the endpoint API as the driver's property store does. Every object
+// such driver here: the settings of each endpoint are kept for the machine (Machine.Settings), reached
+// by the endpoint's driver handle, and each write is reported through the endpoint API as the
+// driver's property store does. Every object
 // fails to start unless FENTETIA_DRIVER names this family (st).
 namespace STACAPILib
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using CoreAudDefs;
     using CoreAudLib;
 
@@ -26,17 +28,9 @@ namespace STACAPILib
         public const uint Dimension = 4, CenterWidth = 5, PLIIx = 8, Headphone = 12,
             VirtualSurround = 15, BassBypass = 16, BassBoost = 17;
 
-        private static readonly List<StDevice> devices = new List<StDevice>();
+        private static readonly List<string> devices = new List<string>();
 
         public string Id;
-        public int VSEnable, PanoramaEnable, DDLEnable;
-        public FentetiaVSMode VSMode;
-        public FentetiaHPMode HPMode;
-        public FentetiaPLIIxMode PLIIxMode;
-        public FentetiaPLIIxDimension PLIIxDimension = FentetiaPLIIxDimension.DimZero;
-        public FentetiaPLIIxCenterWidth PLIIxCenterWidth;
-        public Dictionary<int, int> Bypass = new Dictionary<int, int>();
-        public Dictionary<int, float> BoostDb = new Dictionary<int, float>();
 
         public static int HandleOf(string id)
         {
@@ -44,13 +38,9 @@ namespace STACAPILib
             new CoreAud().GetDeviceFormFactor(id);
             lock (devices)
             {
-                int i = devices.FindIndex(d => d.Id == id);
-                if (i < 0)
-                {
-                    devices.Add(new StDevice { Id = id });
-                    i = devices.Count - 1;
-                }
-                return i + 1;
+                if (!devices.Contains(id))
+                    devices.Add(id);
+                return devices.IndexOf(id) + 1;
             }
         }
 
@@ -60,15 +50,28 @@ namespace STACAPILib
             {
                 if (handle < 1 || handle > devices.Count)
                     throw new ArgumentException("Invalid device handle.", "handle");
-                return devices[handle - 1];
+                return new StDevice { Id = devices[handle - 1] };
             }
         }
 
         /// <summary>
-        /// Reports a write to the endpoint's settings under the property ids given.
+        /// A setting never written reads as unset: the dimension starts at DimZero and a bass stage
+        /// bypassed.
         /// </summary>
-        public void Report(params uint[] pids)
+        public float Get(string name, float unset = 0)
         {
+            string value;
+            return Machine.Settings("st", Id).TryGetValue(name, out value) ? float.Parse(value, CultureInfo.InvariantCulture) : unset;
+        }
+
+        /// <summary>
+        /// Writes a setting and reports it under the property ids given.
+        /// </summary>
+        public void Set(string name, float value, params uint[] pids)
+        {
+            Dictionary<string, string> settings = Machine.Settings("st", Id);
+            settings[name] = value.ToString(CultureInfo.InvariantCulture);
+            Machine.SaveSettings("st", Id, settings);
             foreach (uint pid in pids)
                 CoreAudEvents.RaiseDevicePropertyChanged(Id, new PropKey { Fmtid = PropertySet, Pid = pid });
         }
@@ -93,14 +96,9 @@ namespace STACAPILib
     {
         public FentetiaDLCtrlsClass() { Machine.RequireDriver("st"); }
 
-        public void DDLGetEnable(int handle, out int enable) { enable = StDevice.Of(handle).DDLEnable; }
+        public void DDLGetEnable(int handle, out int enable) { enable = (int)StDevice.Of(handle).Get("DDLEnable"); }
 
-        public void DDLSetEnable(int handle, int enable)
-        {
-            StDevice d = StDevice.Of(handle);
-            d.DDLEnable = enable;
-            d.Report(StDevice.PLIIx);
-        }
+        public void DDLSetEnable(int handle, int enable) { StDevice.Of(handle).Set("DDLEnable", enable, StDevice.PLIIx); }
     }
 
     /// <summary>
@@ -117,49 +115,29 @@ namespace STACAPILib
             config = FentetiaSpeakerConfig.DSPKRCONFIG_STEREO;
         }
 
-        public void DVSGetVSEnable(int handle, out int enable) { enable = StDevice.Of(handle).VSEnable; }
+        public void DVSGetVSEnable(int handle, out int enable) { enable = (int)StDevice.Of(handle).Get("VSEnable"); }
 
-        public void DVSSetVSEnable(int handle, int enable)
-        {
-            StDevice d = StDevice.Of(handle);
-            d.VSEnable = enable;
-            d.Report(StDevice.VirtualSurround, StDevice.Headphone);
-        }
+        public void DVSSetVSEnable(int handle, int enable) { StDevice.Of(handle).Set("VSEnable", enable, StDevice.VirtualSurround, StDevice.Headphone); }
 
-        public void DVSSetVSMode(int handle, FentetiaVSMode mode) { StDevice.Of(handle).VSMode = mode; }
+        public void DVSSetVSMode(int handle, FentetiaVSMode mode) { StDevice.Of(handle).Set("VSMode", (int)mode); }
 
-        public void DHPSetHeadphoneMode(int handle, FentetiaHPMode mode) { StDevice.Of(handle).HPMode = mode; }
+        public void DHPSetHeadphoneMode(int handle, FentetiaHPMode mode) { StDevice.Of(handle).Set("HPMode", (int)mode); }
 
-        public void DPLIIxGetPLIIxMode(int handle, out FentetiaPLIIxMode mode) { mode = StDevice.Of(handle).PLIIxMode; }
+        public void DPLIIxGetPLIIxMode(int handle, out FentetiaPLIIxMode mode) { mode = (FentetiaPLIIxMode)StDevice.Of(handle).Get("PLIIxMode"); }
 
-        public void DPLIIxSetPLIIxMode(int handle, FentetiaPLIIxMode mode)
-        {
-            StDevice d = StDevice.Of(handle);
-            d.PLIIxMode = mode;
-            d.Report(StDevice.PLIIx);
-        }
+        public void DPLIIxSetPLIIxMode(int handle, FentetiaPLIIxMode mode) { StDevice.Of(handle).Set("PLIIxMode", (int)mode, StDevice.PLIIx); }
 
-        public void DPLIIxGetDimension(int handle, out FentetiaPLIIxDimension dimension) { dimension = StDevice.Of(handle).PLIIxDimension; }
+        public void DPLIIxGetDimension(int handle, out FentetiaPLIIxDimension dimension) { dimension = (FentetiaPLIIxDimension)StDevice.Of(handle).Get("PLIIxDimension", (int)FentetiaPLIIxDimension.DimZero); }
 
-        public void DPLIIxSetDimension(int handle, FentetiaPLIIxDimension dimension)
-        {
-            StDevice d = StDevice.Of(handle);
-            d.PLIIxDimension = dimension;
-            d.Report(StDevice.Dimension);
-        }
+        public void DPLIIxSetDimension(int handle, FentetiaPLIIxDimension dimension) { StDevice.Of(handle).Set("PLIIxDimension", (int)dimension, StDevice.Dimension); }
 
-        public void DPLIIxGetCenterWidth(int handle, out FentetiaPLIIxCenterWidth width) { width = StDevice.Of(handle).PLIIxCenterWidth; }
+        public void DPLIIxGetCenterWidth(int handle, out FentetiaPLIIxCenterWidth width) { width = (FentetiaPLIIxCenterWidth)StDevice.Of(handle).Get("PLIIxCenterWidth"); }
 
-        public void DPLIIxSetCenterWidth(int handle, FentetiaPLIIxCenterWidth width)
-        {
-            StDevice d = StDevice.Of(handle);
-            d.PLIIxCenterWidth = width;
-            d.Report(StDevice.CenterWidth);
-        }
+        public void DPLIIxSetCenterWidth(int handle, FentetiaPLIIxCenterWidth width) { StDevice.Of(handle).Set("PLIIxCenterWidth", (int)width, StDevice.CenterWidth); }
 
-        public void DPLIIxGetPanoramaEnable(int handle, out int enable) { enable = StDevice.Of(handle).PanoramaEnable; }
+        public void DPLIIxGetPanoramaEnable(int handle, out int enable) { enable = (int)StDevice.Of(handle).Get("PanoramaEnable"); }
 
-        public void DPLIIxSetPanoramaEnable(int handle, int enable) { StDevice.Of(handle).PanoramaEnable = enable; }
+        public void DPLIIxSetPanoramaEnable(int handle, int enable) { StDevice.Of(handle).Set("PanoramaEnable", enable); }
     }
 
     public class EventManagerClass
@@ -191,31 +169,12 @@ namespace STACAPILib
     {
         public BassMgrHDA2Class() { Machine.RequireDriver("st"); }
 
-        public int get_Bypass(int handle, int modeFlag)
-        {
-            int bypass;
-            return StDevice.Of(handle).Bypass.TryGetValue(modeFlag, out bypass) ? bypass : 1;
-        }
+        public int get_Bypass(int handle, int modeFlag) { return (int)StDevice.Of(handle).Get("Bypass" + modeFlag, 1); }
 
-        public void set_Bypass(int handle, int modeFlag, int bypass)
-        {
-            StDevice d = StDevice.Of(handle);
-            d.Bypass[modeFlag] = bypass;
-            d.Report(StDevice.BassBypass);
-        }
+        public void set_Bypass(int handle, int modeFlag, int bypass) { StDevice.Of(handle).Set("Bypass" + modeFlag, bypass, StDevice.BassBypass); }
 
-        public float get_BassBoostDb(int handle, int modeFlag)
-        {
-            float boost;
-            StDevice.Of(handle).BoostDb.TryGetValue(modeFlag, out boost);
-            return boost;
-        }
+        public float get_BassBoostDb(int handle, int modeFlag) { return StDevice.Of(handle).Get("BoostDb" + modeFlag); }
 
-        public void set_BassBoostDb(int handle, int modeFlag, float boostDb)
-        {
-            StDevice d = StDevice.Of(handle);
-            d.BoostDb[modeFlag] = boostDb;
-            d.Report(StDevice.BassBoost);
-        }
+        public void set_BassBoostDb(int handle, int modeFlag, float boostDb) { StDevice.Of(handle).Set("BoostDb" + modeFlag, boostDb, StDevice.BassBoost); }
     }
 }

@@ -164,7 +164,7 @@ namespace MelmeNex
         /// </summary>
         private BitmapTrackBar NewSlider(string name, int top, int maximum, string label, Image track, Image trackFade, Image ball, Image ballFade)
         {
-            BitmapTrackBar slider = new BitmapTrackBar();
+            BitmapTrackBar slider = new Slider();
             slider.Name = name;
             slider.Location = new Point(570, top);
             slider.Minimum = 0;
@@ -179,6 +179,19 @@ namespace MelmeNex
             slider.LabelText = label;
             slider.SliderMoved += (s, e) => SetSliderValue(slider, slider.SliderPosition);
             return slider;
+        }
+
+        /// <summary>
+        /// BitmapTrackBar skips a position equal to the one that the user last moved it to, which
+        /// keeps the thumb under the mouse during a drag. Another endpoint's value is shown whatever
+        /// the user moved the thumb to before.
+        /// </summary>
+        private class Slider : BitmapTrackBar
+        {
+            public void ForgetUserPosition()
+            {
+                mPrevSliderValue = -999;
+            }
         }
 
         private Button NewButton(string name, int x, int y, string tip, Image image, Image hover, Image pressed)
@@ -243,6 +256,10 @@ namespace MelmeNex
                 ((IAodevCore)current).PropertyChanged -= Core_PropertyChanged;
             }
             current = endpoint;
+            foreach (Slider slider in new[] { sliderDimension, sliderCenterWidth, sliderNaturalBassBoost })
+            {
+                slider.ForgetUserPosition();
+            }
             if (current != null)
             {
                 ((IAodevCore)current).PropertyChanged += Core_PropertyChanged;
@@ -320,7 +337,9 @@ namespace MelmeNex
 
         private void RefreshTechnologies()
         {
+            Control[] removed = panelTechs.Controls.Cast<Control>().ToArray();
             panelTechs.Controls.Clear();
+            Array.ForEach(removed, c => c.Dispose());
             for (int i = 0; current != null && i < technologies.GetLength(0); ++i)
             {
                 string name = technologies[i, 0];
@@ -599,7 +618,7 @@ namespace MelmeNex
                     break;
                 case Keys.Up:
                 case Keys.Down:
-                    Try(() => current.Volume = (float)Math.Round(current.Volume * 7 + (e.KeyCode == Keys.Up ? 1 : -1)) / 7f);
+                    Try(() => current.Volume = (float)Math.Max(0, Math.Min(7, Math.Round(current.Volume * 7 + (e.KeyCode == Keys.Up ? 1 : -1)))) / 7f);
                     e.Handled = true;
                     break;
                 case Keys.Escape:
