@@ -1,8 +1,8 @@
 // Stand-in for CnxtSprc, the interface of the CNXT driver family's audio effects. There is no such
 // driver here: the settings of each endpoint are kept for the machine (Machine.Settings), and each
-// write is reported through the endpoint API as the driver's property store does. Every call fails unless FENTETIA_DRIVER
-// names this family (cnxt). The driver is a new one, which keeps settings per endpoint, on the Home
-// Theater platform.
+// write is reported through the endpoint API as the driver's property store does. Every call fails
+// unless FENTETIA_DRIVER names this family (cnxt). The driver is a new one, which keeps settings
+// per endpoint, on the Home Theater platform.
 namespace CnxtSprc
 {
     using System;

@@ -288,13 +288,16 @@ namespace CoreAudLib
         }
 
         /// <summary>
-        /// Replaces the endpoint's settings in the family's file.
+        /// Writes the settings given over the endpoint's others in the family's file.
         /// </summary>
         public static void SaveSettings(string family, string id, Dictionary<string, string> settings)
         {
             lock (sync)
             {
-                string line = string.Join("; ", new[] { id }.Concat(settings.Select(s => s.Key + "=" + s.Value)));
+                Dictionary<string, string> all = Settings(family, id);
+                foreach (KeyValuePair<string, string> setting in settings)
+                    all[setting.Key] = setting.Value;
+                string line = string.Join("; ", new[] { id }.Concat(all.Select(s => s.Key + "=" + s.Value)));
                 File.WriteAllLines(SettingsFile(family), SettingLines(family).Where(l => l.Split(';')[0] != id).Concat(new[] { line }).ToArray());
             }
         }

@@ -84,9 +84,7 @@ namespace RtkApoApiLib
 
         public static void Set(string id, uint pid, uint value, uint reportedPid)
         {
-            Dictionary<string, string> settings = Machine.Settings("rtk", id);
-            settings[pid.ToString()] = value.ToString();
-            Machine.SaveSettings("rtk", id, settings);
+            Machine.SaveSettings("rtk", id, new Dictionary<string, string> { { pid.ToString(), value.ToString() } });
             CoreAudEvents.RaiseDevicePropertyChanged(id, new PropKey { Fmtid = PropertySet, Pid = reportedPid });
         }
 

@@ -69,9 +69,7 @@ namespace STACAPILib
         /// </summary>
         public void Set(string name, float value, params uint[] pids)
         {
-            Dictionary<string, string> settings = Machine.Settings("st", Id);
-            settings[name] = value.ToString(CultureInfo.InvariantCulture);
-            Machine.SaveSettings("st", Id, settings);
+            Machine.SaveSettings("st", Id, new Dictionary<string, string> { { name, value.ToString(CultureInfo.InvariantCulture) } });
             foreach (uint pid in pids)
                 CoreAudEvents.RaiseDevicePropertyChanged(Id, new PropKey { Fmtid = PropertySet, Pid = pid });
         }
