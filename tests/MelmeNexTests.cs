@@ -258,6 +258,7 @@ public class MelmeNexTests
 
         Assert.True(dimension.Visible);
         Assert.False(dimension.Enabled);
+        Assert.Equal((int)EnumFentetiaPLIIxDimension.DIMENSION_ZERO, dimension.SliderPosition);
         ctrls.MyMouseDown(form, new MouseEventArgs(MouseButtons.Left, 1, right.X, right.Y, 0));
         ctrls.MainFormCtrls_MouseUp(form, new MouseEventArgs(MouseButtons.Left, 1, right.X, right.Y, 0));
         Assert.Equal(EnumFentetiaPLIIxDimension.DIMENSION_ZERO, device.Dimension);

@@ -178,6 +178,8 @@ namespace MelmeNex
             slider.TrackballRight = slider.Width - ball.Width;
             slider.LabelText = label;
             slider.SliderMoved += (s, e) => SetSliderValue(slider, slider.SliderPosition);
+            // BitmapTrackBar's own Load puts the thumb at DefaultValue; the endpoint's value follows it.
+            slider.Load += (s, e) => Try(RefreshSliders);
             return slider;
         }
 
