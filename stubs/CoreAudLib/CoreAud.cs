@@ -171,6 +171,12 @@ namespace CoreAudLib
         private static FileSystemWatcher watcher;
         private static readonly object sync = new object();
 
+        // The watcher's reader thread would otherwise now and then keep the process after Main returns.
+        static Machine()
+        {
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => watcher?.Dispose();
+        }
+
         private static string EndpointsFile
         {
             get
