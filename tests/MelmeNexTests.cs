@@ -176,9 +176,11 @@ public class MelmeNexTests
         Directory.CreateDirectory(trayFolder);
         File.Copy("/bin/sleep", Path.Combine(trayFolder, "DhtTray"));
         Process.Start("chmod", "+x " + Path.Combine(trayFolder, "DhtTray")).WaitForExit();
+        // Setting the install path ends the run; nothing else is done.
+        Assert.DoesNotContain("Setting Fentetia Enabled", RunMelmeNex("-setupInstallPath -u"));
         using (Process tray = Process.Start(Path.Combine(trayFolder, "DhtTray"), "60"))
         {
-            string output = RunMelmeNex("-setupInstallPath -u -dsr -ep 1");
+            string output = RunMelmeNex("-u -dsr -ep 1");
 
             Assert.True(tray.WaitForExit(10000));
             Assert.Contains("Simulating DSR", output);
@@ -292,6 +294,21 @@ public class MelmeNexTests
         list.SelectedIndex = 0;
         Assert.Equal(6, dimension.SliderPosition);
         ctrls.btnClose_Click(null, EventArgs.Empty);
+
+        // A bar of values 2 to 8 on a track from 10 to 99, with no thumb image: each value reads
+        // back as set, and a value set again after another moves the thumb back.
+        BitmapTrackBar bar = new BitmapTrackBar { Minimum = 2, Maximum = 8, TrackballLeft = 10, TrackballRight = 99 };
+        foreach (int value in new[] { 2, 5, 8 })
+        {
+            bar.SliderPosition = value;
+            Assert.Equal(value, bar.SliderPosition);
+        }
+        typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+            .Invoke(bar, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 60, 5, 0) });
+        Assert.Equal(4, bar.SliderPosition);
+        bar.SliderPosition = 7;
+        bar.SliderPosition = 4;
+        Assert.Equal(4, bar.SliderPosition);
     }
 
     [Fact]

@@ -113,6 +113,11 @@ public class VistaHwWrapperTests
             Assert.Contains("EnableFentetiaNaturalBass", raised);
             Assert.False(spk.EnableFentetiaNaturalBass);
             spk.EnableFentetiaNaturalBass = true;
+            // Each switch is raised once, though the driver reports it too.
+            raised.Clear();
+            spk.EnablePl2x = false;
+            spk.EnablePl2x = true;
+            Assert.Equal(2, raised.Count(p => p == "EnablePl2x"));
         }
         Device("spk20").EnableFentetiaSoundSpaceExpander = true;
         Device("hp").EnableFentetiaHeadphone = true;

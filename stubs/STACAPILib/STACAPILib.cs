@@ -17,7 +17,7 @@ namespace STACAPILib
     public enum FentetiaPLIIxDimension { DimMinus3, DimMinus2, DimMinus1, DimZero, DimPlus1, DimPlus2, DimPlus3 }
     public enum FentetiaPLIIxCenterWidth { Width0, Width1, Width2, Width3, Width4, Width5, Width6, Width7 }
     public enum FentetiaVSMode { VSModeOff, VSModeOn }
-    public enum FentetiaHPMode { HP_MODE_NORMAL }
+    public enum FentetiaHPMode { HP_MODE_NORMAL, HP_MODE_MANUAL_OFF }
 
     /// <summary>
     /// One endpoint as the driver knows it, by handle.

@@ -272,6 +272,7 @@ public class DhtWmcTests
             page.TOC.Cast<object>().Select(i => i.GetType().GetProperty("InfoIndexString").GetValue(i, null)));
 
         object before = page.TOC[1];
+        InfoPageCode unread = new InfoPageCode();
         string id = Aodev.AllDevices[0].Id;
         bool rebuilt = false;
         page.CoreAudPropertyChanged += (s, e) => rebuilt = true;
@@ -283,6 +284,10 @@ public class DhtWmcTests
         });
         Assert.True(rebuilt);
         Assert.NotSame(before, page.TOC[1]);
+        Assert.Equal(4, unread.TOC.Count);
+        // Out of home theater mode, the index of Other Features is mapped onto the short list.
+        page.Helper.DhtMode = false;
+        Assert.Equal(Res.infoIndex6_OtherFeatures, page.Helper.GetLinkLabel(6));
 
         host.PageSession.GoBack();
         Assert.Equal(Default, host.PageSession.CurrentPage);
@@ -318,6 +323,15 @@ public class DhtWmcTests
         FromOutside(() => new CoreAud().SetVolume("hp", 0.456f));
         Assert.Contains("SliderPos", raised);
         Assert.Equal(46, volume.SliderPos);
+
+        // With no endpoints the page is still made, and selects the first one plugged in.
+        TestMachine.Use("st");
+        Launch();
+        model = new DeviceStateWmc();
+        Assert.False(model.PlaySound());
+        File.WriteAllLines(TestMachine.EndpointsFile, new[] { TestMachine.Headphones });
+        WaitFor(() => model.Endpoints.Count == 1);
+        Assert.Equal("hp", model.Id);
     }
 
     [Fact]

@@ -230,8 +230,8 @@ namespace DhtWmc
 
 		/// <summary>
 		/// Builds a new array on every get. The order is fixed as 7.1, 5.1, headphones, audio out,
-		/// SPDIF, and must match HelperList so indexes line up. Each get also sets the first choice
-		/// to true.
+		/// SPDIF, and must match HelperList so indexes line up. While nothing is selected, each get
+		/// also sets the first choice to true.
 		/// </summary>
 		public BooleanChoice[] ValidChoices 
 		{
@@ -244,7 +244,7 @@ namespace DhtWmc
 				if (AudioOut.HardwareFound) outList.Add(ChoiceAudioOut);
 				if (Spdif.HardwareFound) outList.Add(ChoiceSpdif);
 				BooleanChoice[] outArray = (BooleanChoice[])outList.ToArray(typeof(BooleanChoice));
-				if (outArray.Length > 0)
+				if (outArray.Length > 0 && audioHardwareIndex < 0)
 				{
 					outArray[0].Value = true;
 				}
@@ -302,9 +302,8 @@ namespace DhtWmc
 			set 
 			{ 
 				audioHardwareIndex = value; 
-				// The value is always stored. Index 0 and out-of-range values leave the choices
-				// untouched.
-				if (0 < audioHardwareIndex && audioHardwareIndex < this.ValidChoices.Length)
+				// The value is always stored. Out-of-range values leave the choices untouched.
+				if (0 <= audioHardwareIndex && audioHardwareIndex < this.ValidChoices.Length)
 				{
 					for (int i = 0; i < this.ValidChoices.Length; i++)
 					{

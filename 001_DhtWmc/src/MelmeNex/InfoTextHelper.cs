@@ -135,7 +135,7 @@ namespace MelmeNex
 
         /// <summary>
         /// Starts from the platform tier but can be overridden through DhtMode; GetDsrSafeIndex
-        /// reads the platform directly instead.
+        /// follows it too.
         /// </summary>
         private bool dhtMode = VistaHwWrapper.Aodev.PlatformAtLeastFentetiaHomeTheater;
 
@@ -264,12 +264,12 @@ namespace MelmeNex
         }
 
         /// <summary>
-        /// Shifts indexes above 2 down by three when the platform is below home theater. For
-        /// example, 6 becomes 3, the last entry of the four-item list.
+        /// Shifts indexes above 2 down by three when DhtMode is off. For example, 6 becomes 3, the
+        /// last entry of the four-item list.
         /// </summary>
         public int GetDsrSafeIndex(int i)
         {
-            if (i > 2 && !VistaHwWrapper.Aodev.PlatformAtLeastFentetiaHomeTheater)
+            if (i > 2 && !this.DhtMode)
             {
                 return i - 3;
             }

@@ -179,6 +179,7 @@ namespace VistaHwWrapper
                     if (SupportsFentetiaDigitalLive && Note_enableFentetiaDigitalLive != this.EnableFentetiaDigitalLive) {
                         Note_enableFentetiaDigitalLive = this.EnableFentetiaDigitalLive;
                         RaisePropertyChanged("EnableFentetiaDigitalLive");
+                        retVal = true;
                     }
                     if (Note_enableFentetiaSoundSpaceExpander != this.EnableFentetiaSoundSpaceExpander) {
                         Note_enableFentetiaSoundSpaceExpander = this.EnableFentetiaSoundSpaceExpander;

@@ -297,6 +297,7 @@ namespace VistaHwWrapper
         if (value != EnablePl2x)
         {
           Aodev.LogFnBeginning();
+          Note_enablePl2x = value;
           FentetiaPLIIxMode status = value ? FentetiaPLIIxMode.FENTETIA_PLII_MODE_ON : FentetiaPLIIxMode.FENTETIA_PLII_MODE_OFF;
           ApiWrapST.FentetiaMsCtrls.DPLIIxSetPLIIxMode(Handle, status);
           RaisePropertyChanged("EnablePl2x");
@@ -384,8 +385,9 @@ namespace VistaHwWrapper
         {
           Aodev.LogFnBeginning();
           this.Note_enableFentetiaHeadphone = value;
-          FentetiaHPMode hpMode = FentetiaHPMode.FENTETIA_HP_MODE_MANUAL_OFF;
+          FentetiaHPMode hpMode = value ? FentetiaHPMode.FENTETIA_HP_MODE_NORMAL : FentetiaHPMode.FENTETIA_HP_MODE_MANUAL_OFF;
           VistaHwWrapper.ApiWrapST.FentetiaMsCtrls.DHPSetHeadphoneMode(Handle, hpMode);
+          VistaHwWrapper.ApiWrapST.SetDvsEnabled(Handle, value);
           RaisePropertyChanged("EnableFentetiaHeadphone");
           Aodev.LogFnEnding();
         }

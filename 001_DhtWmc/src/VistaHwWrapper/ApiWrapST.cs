@@ -163,7 +163,7 @@ namespace VistaHwWrapper
     static public void SetPLIIxEnabled(int nDevHandle, bool bEnable)
     {
       LogFnBeginning();
-      SetDvsEnabled(nDevHandle, bEnable);
+      FentetiaMsCtrls.DPLIIxSetPLIIxMode(nDevHandle, bEnable ? FentetiaPLIIxMode.FENTETIA_PLII_MODE_ON : FentetiaPLIIxMode.FENTETIA_PLII_MODE_OFF);
       LogFnEnding();
     }
     static public FentetiaPLIIxDimension GetDimension(int nDevHandle)

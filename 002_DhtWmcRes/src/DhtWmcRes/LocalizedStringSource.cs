@@ -8,8 +8,9 @@ namespace DhtWmcRes
 {
    /// <summary>
    /// Reads every static string property of a resource wrapper type through reflection. Names,
-   /// values and a per-culture name-to-value table are cached per instance. Values are read once,
-   /// in whatever culture is in effect at that first read.
+   /// values and a per-culture name-to-value table are cached per instance. StringResourceValues
+   /// are read once, in whatever culture is in effect at that first read; each culture's table
+   /// holds the values read in that culture.
    /// </summary>
    public class LocalizedStringSource
     {
@@ -72,8 +73,7 @@ namespace DhtWmcRes
 
 
         /// <summary>
-        /// Builds the table for currentCulture on first use by copying the cached
-        /// StringResourceValues.
+        /// Builds the table for currentCulture on first use from the values read in that culture.
         /// </summary>
         private void EnsureContainsKey(CultureInfo culture)
         {
@@ -84,7 +84,7 @@ namespace DhtWmcRes
                    // build from what is in memory (which also came from reading .resx)
 
                 string [] names = this.StringResourceNames;
-                string [] values = this.StringResourceValues;
+                string [] values = this.GetLocalizedStringResourceValues(currentCulture.Name);
                 Dictionary<string, string> dicStringToString =
                     new Dictionary<string, string>(names.Length);
                 // The two arrays share indices, so names[i] maps to values[i].
@@ -145,8 +145,8 @@ namespace DhtWmcRes
         /// <summary>
         /// Null returns this instance's cached values. Otherwise a fresh instance is created in a
         /// new AppDomain while the thread UI culture is the requested one, so its first read
-        /// happens in that culture. An unknown culture name throws before the thread culture
-        /// changes.
+        /// happens in that culture. The domain is unloaded before returning. An unknown culture
+        /// name throws before the thread culture changes.
         /// </summary>
         public string [] GetLocalizedStringResourceValues(string culture)
         {
@@ -195,11 +195,13 @@ namespace DhtWmcRes
                 LocalizedStringSource newSource = (LocalizedStringSource) objNewSource;
                 string[] newValues = newSource.StringResourceValues;
                 Thread.CurrentThread.CurrentUICulture = saveCultureInfo;
+                AppDomain.Unload(myAppDomain);
                 return newValues;
             }
             else
             {
                 Thread.CurrentThread.CurrentUICulture = saveCultureInfo;
+                AppDomain.Unload(myAppDomain);
                 return new String[0];
             }
         } // GetLocalizedStringResourceValue

@@ -210,7 +210,9 @@ namespace DhtWmcRes
             RichTextBox rtbTemp = new RichTextBox();
             rtbTemp.Font = FontForInfo;
             rtbTemp.Text = strText;
-            return rtbTemp.Rtf;
+            string strRtf = rtbTemp.Rtf;
+            rtbTemp.Dispose();
+            return strRtf;
         }
 
         /// <summary>
@@ -223,6 +225,7 @@ namespace DhtWmcRes
             rtbTemp.Font = FontForInfo;
             rtbTemp.Text = strText;
             string strTemp = rtbTemp.Rtf;
+            rtbTemp.Dispose();
             // rtbTemp.Rtf extracts all the RTF so that it is self-contained.
             // To remove the need for the RichTextBox at run-time, extract only the part we need.
             // It seems that the part that counts starts and ends in this way:

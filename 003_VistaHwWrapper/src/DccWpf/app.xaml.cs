@@ -57,7 +57,10 @@ namespace DccWpf
             Process[] instances = Process.GetProcessesByName( processName );
             // The list includes this process, so more than one entry means another copy is
             // running. Matching is by process name alone.
-            return instances.Length > 1;
+            bool anotherRunning = instances.Length > 1;
+            foreach (Process instance in instances)
+                instance.Dispose();
+            return anotherRunning;
         }
 
         private void App_SessionEnding( object sender, SessionEndingCancelEventArgs e )

@@ -31,8 +31,8 @@ namespace MelmeNex
         #region Private Member Variables
 
         /// <summary>
-        /// Starts from the platform check but can be overwritten through DhtMode. The list choice
-        /// and the RTF lookup follow it.
+        /// Starts from the platform check but can be overwritten through DhtMode. The list choice,
+        /// the index mapping and the RTF lookup follow it.
         /// </summary>
         private bool dhtMode = Aodev.PlatformAtLeastFentetiaHomeTheater;
 
@@ -188,18 +188,17 @@ namespace MelmeNex
         }
 
         /// <summary>
-        /// Maps a full-list index onto the short list when the platform is below home-theater
-        /// level. Any index above 2 drops by 3, so 6 (Other Features) becomes 3, the last
-        /// short-list entry, and 3 to 5 become 0 to 2. Indexes 0 to 2 pass through unchanged, and
-        /// on a home-theater platform every index is returned as given.
+        /// Maps a full-list index onto the short list when DhtMode is off. Any index above 2 drops
+        /// by 3, so 6 (Other Features) becomes 3, the last short-list entry, and 3 to 5 become 0 to
+        /// 2. Indexes 0 to 2 pass through unchanged, and in DhtMode every index is returned as
+        /// given.
         /// </summary>
         public int GetDsrSafeIndex(int i)
         {
             if (2 < i)
             {
-                // This checks the platform itself, not DhtMode, so setting DhtMode does not change
-                // the shift.
-                if (Aodev.PlatformAtLeastFentetiaHomeTheater == false)
+                // DhtMode also picks the list, so the shift matches the list it indexes.
+                if (this.DhtMode == false)
                 {
                     i -= 3;
                 }

@@ -225,6 +225,7 @@ namespace MelmeNex
                         lastBitmap = (Bitmap)bitmap.Clone();
                     }
                 }
+                g.Dispose();
             }
             catch (ApplicationException e)
             {

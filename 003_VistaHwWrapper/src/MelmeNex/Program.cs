@@ -142,9 +142,10 @@ namespace MelmeNex
                 {
                     LogLine("Setting up install path");
                     // Stores this executable's full path as InstallPath, through a key opened for
-                    // writing; a failed write, such as missing access rights, is logged and startup
-                    // continues.
+                    // writing, and then the program ends; a failed write, such as missing access
+                    // rights, is logged and startup continues.
                     Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Fentetia\Fentetia Control Center").SetValue("InstallPath", Application.ExecutablePath, RegistryValueKind.String);
+                    done = true;
                 }
             }
             catch (Exception ex)

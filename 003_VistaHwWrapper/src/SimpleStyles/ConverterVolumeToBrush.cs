@@ -27,7 +27,7 @@ namespace SimpleStyles
 				return Application.Current.TryFindResource("ThumbImageBrushVolume7");
 			else if (volumeFactor > 0.75)
 				return Application.Current.TryFindResource("ThumbImageBrushVolume6");
-			else if (volumeFactor > 0.675)
+			else if (volumeFactor > 0.625)
 				return Application.Current.TryFindResource("ThumbImageBrushVolume5");
 			else if (volumeFactor > 0.5)
 				return Application.Current.TryFindResource("ThumbImageBrushVolume4");

@@ -462,8 +462,9 @@ namespace VistaHwWrapper
                     }
                     catch (Exception e)
                     {
-                        LogLine(e.ToString());
+                        // Set first: LogLine reads LoggingMode, which reads this key again.
                         bTriedRegKeyDefault = true;
+                        LogLine(e.ToString());
                     }
                 }
                 return regKeyDefault;
@@ -704,6 +705,7 @@ namespace VistaHwWrapper
             // thread, so bursts of calls play silence once.
             if (!playThreadSleeping)
             {
+                playThreadSleeping = true;
                 Thread play = new Thread(PlaySilenceThread);
                 play.Priority = ThreadPriority.BelowNormal;
                 play.Start();
@@ -785,10 +787,11 @@ namespace VistaHwWrapper
         {
             get
             {
-                string retVal = string.Empty;
+                string retVal = "1.1.0.0";
                 try
                 {
-                    retVal = (string)RegKeyDefault.GetValue("Version", "1.1.0.0");
+                    if (null != RegKeyDefault)
+                        retVal = (string)RegKeyDefault.GetValue("Version", "1.1.0.0");
                 }
                 catch (Exception e)
                 {

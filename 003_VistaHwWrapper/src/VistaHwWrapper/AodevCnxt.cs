@@ -108,12 +108,13 @@ namespace VistaHwWrapper
                         RaisePropertyChanged("EnablePl2x");
                         ret = true;
                     }
-                    // When digital live is supported, this updates the noted value first. The
-                    // later check then sees no difference, so this change alone leaves ret false.
+                    // When digital live is supported, this updates the noted value first, so the
+                    // later check sees no difference.
                     if (SupportsFentetiaDigitalLive && (Note_enableFentetiaDigitalLive != EnableFentetiaDigitalLive))
                     {
                         Note_enableFentetiaDigitalLive = EnableFentetiaDigitalLive;
                         RaisePropertyChanged("EnableFentetiaDigitalLive");
+                        ret = true;
                     }
                     if (Note_enableFentetiaSoundSpaceExpander != EnableFentetiaSoundSpaceExpander)
                     {

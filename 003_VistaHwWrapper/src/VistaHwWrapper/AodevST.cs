@@ -375,6 +375,7 @@ namespace VistaHwWrapper
                 if (value != this.EnablePl2x)
                 {
                     Aodev.LogFnBeginning();
+                    this.Note_enablePl2x = value;
                     FentetiaPLIIxMode mode = value ? FentetiaPLIIxMode.PLIIxOn : FentetiaPLIIxMode.PLIIxOff;
                     VistaHwWrapper.ApiWrapST.FentetiaMsCtrls.DPLIIxSetPLIIxMode(this.Handle, mode);
                     this.RaisePropertyChanged("EnablePl2x");
@@ -450,7 +451,7 @@ namespace VistaHwWrapper
                     Aodev.LogFnBeginning();
                     this.Note_enableFentetiaHeadphone = value;
 
-                    STACAPILib.FentetiaHPMode dvsMode = STACAPILib.FentetiaHPMode.HP_MODE_NORMAL;
+                    STACAPILib.FentetiaHPMode dvsMode = value ? STACAPILib.FentetiaHPMode.HP_MODE_NORMAL : STACAPILib.FentetiaHPMode.HP_MODE_MANUAL_OFF;
                     VistaHwWrapper.ApiWrapST.FentetiaMsCtrls.DHPSetHeadphoneMode(this.Handle, dvsMode);
                     VistaHwWrapper.ApiWrapST.SetDvsEnabled(this.Handle, value);
                     this.RaisePropertyChanged("EnableFentetiaHeadphone");

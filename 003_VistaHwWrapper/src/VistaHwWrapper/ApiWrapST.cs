@@ -210,7 +210,7 @@ namespace VistaHwWrapper
         public static void SetPLIIxEnabled(int nDevHandle, bool bEnable)
         {
             LogFnBeginning();
-            SetDvsEnabled(nDevHandle, bEnable);
+            FentetiaMsCtrls.DPLIIxSetPLIIxMode(nDevHandle, bEnable ? FentetiaPLIIxMode.PLIIxOn : FentetiaPLIIxMode.PLIIxOff);
             LogFnEnding();
         }
 

@@ -10,11 +10,12 @@ namespace VistaHwWrapper
         public void Initialize(string pwszDeviceId) 
 		{
             id = pwszDeviceId;
+            GetProps();
         }
 
         /// <summary>
         /// Any nonzero value enables it. The getter reads fresh from the driver and reports only 0
-        /// or 1. Initialize must run first, since the cached record is looked up by id.
+        /// or 1. Initialize must run first, since it reads the cached record that is looked up by id.
         /// </summary>
         public void EnableFentetiaDigitalLive(int fEnable) 
 		{

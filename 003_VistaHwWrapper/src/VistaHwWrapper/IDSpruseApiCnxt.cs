@@ -9,7 +9,8 @@ namespace VistaHwWrapper
     /// Effect settings for one device on the CNXT driver family. Setters change one field of the
     /// shared cached record for this id and then pass the id to SetProps. Getters first refresh
     /// that record through GetProps, so they report what the driver holds. Initialize must run
-    /// before any other call, because every access is keyed by the id.
+    /// before any other call, because every access is keyed by the id; it reads the record first,
+    /// so a setter may come before any getter.
     /// </summary>
     class IDSpruseApiCnxt : RtkApoApiLib.IDSpruseApi
 	{
@@ -26,6 +27,7 @@ namespace VistaHwWrapper
         public void Initialize(string pwszDeviceId) 
 		{
             id = pwszDeviceId;
+            GetProps();
         }
 
         /// <summary>

@@ -36,6 +36,7 @@ namespace DhtWmc.Code
         /// </summary>
         public DeviceState()
         {
+            Instance = this;
             Aodev.EnsureLangInit();
 
             EnsureExternalEventSynchInit();
@@ -359,6 +360,12 @@ namespace DhtWmc.Code
 
         private string DetermineTechImageName()
         {
+            // No picture while no endpoint is selected.
+            if (CurrentDevice == null)
+            {
+                return String.Empty;
+            }
+
             // An expanded list uses the endpoint's "off" image. A collapsed one uses its normal
             // state image.
             if (IsExpanded)
@@ -511,7 +518,8 @@ namespace DhtWmc.Code
         {
             get
             {
-                return (FentetiaDevice)Endpoints[SelectedIndex];
+                // Null while no endpoint is selected, as when there are none.
+                return SelectedIndex < 0 ? null : (FentetiaDevice)Endpoints[SelectedIndex];
             }
         }
 
@@ -565,8 +573,8 @@ namespace DhtWmc.Code
 
         /// <summary>
         /// Returns true only when the default render device was selected. If the current index is
-        /// still in range, or no endpoint is the default, the first endpoint is selected instead.
-        /// With no endpoints, the index is left unchanged.
+        /// still in range, it is kept; if no endpoint is the default, the first endpoint is selected
+        /// instead. With no endpoints, the index is left unchanged.
         /// </summary>
         private bool DetermineSelectedIndex()
         {
@@ -585,7 +593,7 @@ namespace DhtWmc.Code
                 }
             }
 
-            if (endpoints.Count > 0)
+            if (endpoints.Count > 0 && (selectedIndex < 0 || selectedIndex >= endpoints.Count))
             {
                 SelectedIndex = 0;
             }

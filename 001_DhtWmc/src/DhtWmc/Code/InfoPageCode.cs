@@ -11,7 +11,7 @@ namespace DhtWmc.Code
 {
     public class InfoPageCode : ModelItem
     {
-        MelmeNex.InfoTextHelper helper = new MelmeNex.InfoTextHelper(true);
+        MelmeNex.InfoTextHelper helper;
 
         public MelmeNex.InfoTextHelper Helper
         {
@@ -42,9 +42,11 @@ namespace DhtWmc.Code
 
         public void FireCoreAudPropertyChanged(object sender, EventArgs e)
         {
-            // Expects tOC to exist already, which means the TOC getter has been read before any
-            // device change arrives.
-            InitToc();
+            // Before the TOC getter is first read there is no list yet; that read fills it.
+            if (this.tOC != null)
+            {
+                InitToc();
+            }
 
             // Raised only after the TOC has been rebuilt, so listeners see the new page list.
             if (CoreAudPropertyChanged != null) CoreAudPropertyChanged(this, EventArgs.Empty);

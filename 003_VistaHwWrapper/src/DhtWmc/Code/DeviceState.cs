@@ -67,8 +67,8 @@ namespace DhtWmc.Code
         }
 
         /// <summary>
-        /// Both accessors go through CurrentDevice, which throws ArgumentOutOfRangeException while
-        /// SelectedIndex is -1, for example before any device is selected.
+        /// Both accessors go through CurrentDevice, which is null while SelectedIndex is -1, for
+        /// example while there are no endpoints, so they throw NullReferenceException then.
         /// </summary>
         IAodevCore core
         {
@@ -307,6 +307,9 @@ namespace DhtWmc.Code
 
         string DetermineTechImageName()
         {
+            // No picture while no endpoint is selected.
+            if (CurrentDevice == null)
+                return string.Empty;
             if (IsExpanded)
             {
                 return CurrentDevice.StateImageOffString;
@@ -453,7 +456,8 @@ namespace DhtWmc.Code
 
         internal FentetiaDevice CurrentDevice
         {
-            get { return Endpoints[SelectedIndex]; }
+            // Null while no endpoint is selected, as when there are none.
+            get { return SelectedIndex < 0 ? null : Endpoints[SelectedIndex]; }
         }
         /// <summary>
         /// Old handlers are removed before Aodev.Reset replaces the devices. The new list is built
@@ -505,8 +509,8 @@ namespace DhtWmc.Code
                     }
                 }
             }
-            // by default we select the first device
-            if (endpoints.Count > 0) 
+            // by default we select the first device, unless a device in range is already selected
+            if (endpoints.Count > 0 && (selectedIndex < 0 || selectedIndex >= endpoints.Count)) 
             {
                 SelectedIndex = 0;
             }

@@ -277,8 +277,8 @@ namespace Zentalia.GenericControls
         protected int mPrevSliderValue = -999;
         public bool SetSliderPosition(int value)
         {
-            // The start value -999 keeps the first call from being skipped. This method never
-            // updates mPrevSliderValue itself.
+            // The start value -999 keeps the first call from being skipped. The value placed here is
+            // recorded, so only a repeat of the thumb's current value is skipped.
             if (value == mPrevSliderValue)
                 return true;
             if (value > mMaximum) value = mMaximum;
@@ -288,7 +288,7 @@ namespace Zentalia.GenericControls
             // This is because the image by default anchors on its top left corner.
             // The given position (left) represents the midpoint of the new image.
             int rangeMax = mMaximum - mMinimum;
-            int v = value;  // v is the value we have been passed, 
+            int v = value - mMinimum;  // v is the value we have been passed, counted from Minimum
             int width = mTrackballRight - mTrackballLeft + 1; // width is the total screenwidth that the slider can travel.
 
             // Returns false and leaves the thumb in place when the thumb is at least as wide as
@@ -313,6 +313,7 @@ namespace Zentalia.GenericControls
                 left = mTrackballLeft;
 
             sliderImage.Left = left;
+            mPrevSliderValue = value;
             return true;
         }
 
@@ -324,7 +325,8 @@ namespace Zentalia.GenericControls
 
         public int GetSliderPosition()
         {
-            // Example: Left 88, width 180, range 101 gives 88/180 = 0.489, and 0.489*101 = 49.
+            // Example: Left 88, TrackballLeft 0, width 180, range 101 gives 88/180 = 0.489, and
+            // 0.489*101 = 49 above Minimum.
             int range = mMaximum - mMinimum + 1;
 
             int left = sliderImage.Left;
@@ -337,7 +339,7 @@ namespace Zentalia.GenericControls
             if (width <= 0)
                 return -1;
 
-            double percentInt = (double)left / (double)width;
+            double percentInt = (double)(left - mTrackballLeft) / (double)width;
             // The ratio is capped at 0.99, then anything above 0.95 is set to 1.0, so the last few
             // pixels all read as the same value.
             percentInt = Math.Min(0.99, percentInt);
@@ -345,7 +347,7 @@ namespace Zentalia.GenericControls
             if (percentInt > 0.95)
                 percentInt = 1.0f;
 
-            var value = Math.Min(mMaximum, Math.Max(mMinimum, (int)(percentInt * range)));
+            var value = Math.Min(mMaximum, Math.Max(mMinimum, mMinimum + (int)(percentInt * range)));
             return (value);
         }
 
@@ -434,9 +436,9 @@ namespace Zentalia.GenericControls
         private void BitmapTrackBar_MouseDown(object sender, MouseEventArgs e)
         {
 
-            // A click on the track centers the thumb on the click. ImageSlider must be set,
-            // because the image width is read here.
-            int newLeft = e.X - sliderImage.Image.Width / 2;
+            // A click on the track centers the thumb on the click. The thumb takes the size of
+            // ImageSlider when one is set.
+            int newLeft = e.X - sliderImage.Width / 2;
             newLeft = Math.Max(newLeft, mTrackballLeft);
             newLeft = Math.Min(newLeft, mTrackballRight);
 
