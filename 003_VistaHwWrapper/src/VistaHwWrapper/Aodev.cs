@@ -791,7 +791,7 @@ namespace VistaHwWrapper
                 try
                 {
                     if (null != RegKeyDefault)
-                        retVal = (string)RegKeyDefault.GetValue("Version", "1.1.0.0");
+                        retVal = (string)RegKeyDefault.GetValue("Version", retVal);
                 }
                 catch (Exception e)
                 {
