@@ -119,7 +119,7 @@ namespace DhtWmcRes
                     stringResourceValues = new string[StringResourceNames.Length];
 
                     System.Type type = this.ResourceWrapperType;
-                    if (null == (object) type)
+                    if (null == type)
                         throw new System.ApplicationException("Could not get type of:" +
                             type.FullName);
 
@@ -150,7 +150,7 @@ namespace DhtWmcRes
         /// </summary>
         public string [] GetLocalizedStringResourceValues(string culture)
         {
-            if (null == (object)culture)
+            if (null == culture)
                 return this.StringResourceValues;
 
             //Return a new array with values
@@ -214,7 +214,7 @@ namespace DhtWmcRes
         public void ListStringResources()
         {
             System.Type type = ResourceWrapperType;
-            if (null == (object) type)
+            if (null == type)
                 throw new System.ApplicationException("Could not get type of:  " + 
                     "LocalizeTest.Properties.Resources");
             List<System.Reflection.PropertyInfo> listPi = new List<System.Reflection.PropertyInfo>();

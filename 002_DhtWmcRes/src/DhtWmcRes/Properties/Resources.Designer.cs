@@ -2,8 +2,8 @@ namespace DhtWmcRes.Properties {
     /// <summary>
     ///   Строго типизированный класс ресурса для поиска локализованных строк и т.д.
     /// </summary>
-    // Этот класс был автоматически создан средством StronglyTypedResourceBuilder.
-    // класс с помощью такого средства, как ResGen или Visual Studio.
+    // Этот класс был автоматически создан средством StronglyTypedResourceBuilder
+    // с помощью такого средства, как ResGen или Visual Studio.
     // Чтобы добавить или удалить член, измените файл .ResX, а затем снова запустите ResGen.
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
