@@ -25,7 +25,7 @@ namespace CoreAudDefs
         bool IsDefaultRenderDevice { get; }
 
         /// <summary>
-        /// Obtém a qualidade de renderização da plataforma atual.
+        /// Obtém o tipo de saída do dispositivo (alto-falantes, fones de ouvido, S/PDIF ou HDMI).
         /// </summary>
         EnumAodevType DeviceType { get; }
 
