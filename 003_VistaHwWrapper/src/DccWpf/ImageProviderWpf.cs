@@ -34,7 +34,7 @@ namespace DccWpf
       public ImageSource GetImage(string imageName)
       {
           ImageSource imgSource = null;
-          bool storeAsValidImage = false;
+          bool isErrorImage = false;
           if (lut.ContainsKey(imageName))
           {
               imgSource = lut[imageName];
@@ -48,12 +48,12 @@ namespace DccWpf
               else if (!TryFindImage(imageName, out imgSource))
               {
                   imgSource = CreateErrorImage(imageName);
-                  // Despite its name, setting the flag here keeps the placeholder out of the
+                  // Setting the flag here keeps the placeholder out of the
                   // cache. A later call, for example after MyResourceFinder is set, looks the name
                   // up again.
-                  storeAsValidImage = true;
+                  isErrorImage = true;
               }
-              if (!storeAsValidImage)  // only store good images, or the occasional bad image will hang around forever
+              if (!isErrorImage)  // only store good images, or the occasional bad image will hang around forever
               {
                   lut[imageName] = imgSource;
               }
@@ -73,8 +73,7 @@ namespace DccWpf
               Brushes.Red);
           var missingImageGeometry = formattedText.BuildGeometry(new Point(0, 0));
           var errorImage = new GeometryDrawing(Brushes.Red, new Pen(Brushes.Red, 1), missingImageGeometry);
-          var errorImgSrc = new DrawingImage(errorImage);
-          return errorImgSrc;
+          return new DrawingImage(errorImage);
       }
 
       bool TryFindImage(string name, out ImageSource imgSrc)

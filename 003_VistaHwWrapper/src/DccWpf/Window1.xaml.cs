@@ -161,8 +161,7 @@ namespace DccWpf
 
             for (int i = 0; i < childcount; i++)
             {
-                object obj = VisualTreeHelper.GetChild(dob, i);
-                DependencyObject depChild = obj as DependencyObject;
+                DependencyObject depChild = VisualTreeHelper.GetChild(dob, i);
                 if (depChild != null)
                 {
                     FindNumDispatchers(depChild, dispatchers);
@@ -319,11 +318,9 @@ namespace DccWpf
         {
             Point p = e.GetPosition(elem);
 
-            bool bRet =
+            return
                 0d < p.X && p.X < elem.ActualWidth &&
                 0d < p.Y && p.Y < elem.ActualHeight;
-
-            return bRet;
         }
 
 
@@ -434,8 +431,7 @@ namespace DccWpf
 
             for (int i = 0; i < childcount; i++)
             {
-                object obj = VisualTreeHelper.GetChild(dob, i);
-                DependencyObject depChild = obj as DependencyObject;
+                DependencyObject depChild = VisualTreeHelper.GetChild(dob, i);
                 if (depChild != null)
                 {
                     FindAllCheckBoxes(depChild, checkboxes);
@@ -461,8 +457,7 @@ namespace DccWpf
 
             for (int i = 0; i < childcount; i++)
             {
-                object obj = VisualTreeHelper.GetChild(dob, i);
-                DependencyObject depChild = obj as DependencyObject;
+                DependencyObject depChild = VisualTreeHelper.GetChild(dob, i);
                 if (depChild != null)
                 {
                     FindAllDependencyObsOfType(depChild, tp, objectsOfType);

@@ -24,9 +24,7 @@ namespace SimpleStyles
 			double leftMod = (3 - 8 * Math.Abs(volumeFactor - 0.5));
 			double topMod = (-20 * (volumeFactor - 0.5));
 
-			Transform trans = new TranslateTransform(leftMod, topMod);
-
-			return trans;
+			return new TranslateTransform(leftMod, topMod);
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

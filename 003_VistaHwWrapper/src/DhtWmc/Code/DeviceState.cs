@@ -597,7 +597,6 @@ namespace DhtWmc.Code
             // bindings see both changes.
             TechsVisible = false;
 
-            int oldcount = technologies.Count;
             technologies.Clear();
             foreach (FentetiaTech tech in CurrentDevice.Technologies)
             {

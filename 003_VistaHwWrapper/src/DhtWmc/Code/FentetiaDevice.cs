@@ -41,7 +41,7 @@ namespace DhtWmc.Code
             this.parent = devState;
             this.index = 0;
             InitTech();
-            core.PropertyChanged += coreBase_PropertyChanged;
+            core.PropertyChanged += core_PropertyChanged;
 
             if (core.SupportsPl2x)
             {
@@ -150,7 +150,7 @@ namespace DhtWmc.Code
         /// states. The original name is always forwarded last. PropertyName must be non-null,
         /// because Contains is called on it.
         /// </summary>
-        private void coreBase_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void core_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "DeviceType")
             {

@@ -322,8 +322,7 @@ namespace DhtWmc.Code
 
             if (Core.SpeakerMode == EnumAodevSpeakerMode.Headphones)
             {
-                img = GetHeadphoneImage();
-                return img;
+                return GetHeadphoneImage();
             }
 
             if (Core.SpeakerMode == EnumAodevSpeakerMode.Stereo)
@@ -387,7 +386,7 @@ namespace DhtWmc.Code
                     else if (Core.EnablePl2x)
                         d = string.Format("Fentetia5_1Dimension{0}", (int)Core.Dimension + 1);
                     else
-                        d = string.Format("Fentetia5_1NatBassOff");
+                        d = @"Fentetia5_1NatBassOff";
                 }
             }
             else if (Core.EnableFentetiaNaturalBass)
