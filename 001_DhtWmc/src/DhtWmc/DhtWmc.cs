@@ -453,17 +453,17 @@ namespace DhtWmc
         {
             get
             {
-                int centerWidth = 0;
+                int centerWidthIndex = 0;
                 try
                 {
-                    centerWidth = (int) mapEnumToCenterWidthIndex[this.MyHwTyped.CenterWidth];
+                    centerWidthIndex = (int) mapEnumToCenterWidthIndex[this.MyHwTyped.CenterWidth];
                 }
                 catch (Exception e)
                 {
                     ErrorHadwareCommunication = true;
                     LogLine(e);
                 }
-                return centerWidth;
+                return centerWidthIndex;
             }
             set
             {
@@ -534,7 +534,7 @@ namespace DhtWmc
                 bool panoramaEnabled = true;
                 try
                 {
-                    panoramaEnabled = (bool)this.MyHwTyped.PanoramaEnabled;
+                    panoramaEnabled = this.MyHwTyped.PanoramaEnabled;
                 }
                 catch (Exception e)
                 {

@@ -48,8 +48,6 @@ namespace DhtWmc
       
     private static void CreateTempImage(string name)
     {
-      string.Format("Creating temp image {0} file:{1}", name, GetTempImageFilePath(name));
-
       // crate bitmap
       Bitmap bmap = new Bitmap(290, 290, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
       // create graphics from bitmap

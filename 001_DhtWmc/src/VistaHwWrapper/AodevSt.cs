@@ -67,7 +67,7 @@ namespace VistaHwWrapper
       EnumAodevSpeakerMode newSpeakerMode = EnumAodevSpeakerMode.STEREO;
       // Only the SPEAKERS form factor looks at the channel count; every other form factor gives
       // STEREO.
-      if ((int)ff == (int)CoreAudDefs.EnumEndpointFormFactor.SPEAKERS)
+      if (ff == CoreAudDefs.EnumEndpointFormFactor.SPEAKERS)
       {
         // 8 or 7 channels give SPEAKERS7, 6 or 5 give SPEAKERS5 and 4 gives SPEAKERS4. Any other
         // count, such as 2, is decided by HpMode.
@@ -325,8 +325,7 @@ namespace VistaHwWrapper
         {
           Aodev.LogFnBeginning();
           this.Note_enableFentetiaSoundSpaceExpander = value;
-          bool v = value;
-          VistaHwWrapper.ApiWrapST.SetDvsEnabled(Handle, v);
+          VistaHwWrapper.ApiWrapST.SetDvsEnabled(Handle, value);
           RaisePropertyChanged("EnableFentetiaSoundSpaceExpander");
           Aodev.LogFnEnding();
         }

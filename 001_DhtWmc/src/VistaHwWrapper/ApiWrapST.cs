@@ -141,7 +141,7 @@ namespace VistaHwWrapper
       if (bEnable)
       {
         FentetiaMsCtrls.DVSSetVSEnable(nDevHandle, 1);
-        FentetiaMsCtrls.DVSSetVSMode(nDevHandle, (FentetiaVSMode)FentetiaVSMode.FENTETIA_VS_MODE_ON);
+        FentetiaMsCtrls.DVSSetVSMode(nDevHandle, FentetiaVSMode.FENTETIA_VS_MODE_ON);
       }
       else
       {

@@ -679,9 +679,7 @@ namespace DhtWmc.Code
             get
             {
                 // Moves up 20 units per endpoint. For example, three endpoints give (0, -60, 0).
-                Vector3 v = new Vector3(0, -20 * endpoints.Count, 0);
-
-                return v;
+                return new Vector3(0, -20 * endpoints.Count, 0);
             }
         }
 

@@ -37,9 +37,9 @@ namespace DhtWmc.Code
 
             this.iAodevCore.PropertyChanged += new PropertyChangedEventHandler(this.baseCore_PropertyChanged);
 
-            string setterBase = this.tech.ToString();
-            string setter = setterBase + "Focused";
-            this.propertyInfoFocused = dev.GetType().GetProperty(setter);
+            string techName = this.tech.ToString();
+            string focusedName = techName + "Focused";
+            this.propertyInfoFocused = dev.GetType().GetProperty(focusedName);
         }
 
         void baseCore_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -117,9 +117,7 @@ namespace DhtWmc.Code
         {
             get
             {
-                bool b = this.Enabled;
-                string s = b ? DhtWmcRes.Properties.Resources.LabelTechStateOn : DhtWmcRes.Properties.Resources.LabelTechStateOff;
-                return s;
+                return this.Enabled ? DhtWmcRes.Properties.Resources.LabelTechStateOn : DhtWmcRes.Properties.Resources.LabelTechStateOff;
             }
         }
 

@@ -43,7 +43,7 @@ namespace DhtWmc.Code
         public void FireCoreAudPropertyChanged(object sender, EventArgs e)
         {
             // Before the TOC getter is first read there is no list yet; that read fills it.
-            if (this.tOC != null)
+            if (this.toc != null)
             {
                 InitToc();
             }
@@ -69,20 +69,20 @@ namespace DhtWmc.Code
             }
         }
 
-        private ArrayListDataSet tOC;
+        private ArrayListDataSet toc;
 
         public ArrayListDataSet TOC
         {
             get
             {
                 // Created lazily; the first read also fills it.
-                if (this.tOC == null)
+                if (this.toc == null)
                 {
-                    this.tOC = new ArrayListDataSet();
+                    this.toc = new ArrayListDataSet();
                     this.InitToc();
                 }
 
-                return this.tOC;
+                return this.toc;
             }
         }
 
@@ -90,10 +90,10 @@ namespace DhtWmc.Code
         {
             // Each call rebuilds helper.InfoItems, which also releases the old device
             // subscriptions.
-            this.tOC.Clear();
+            this.toc.Clear();
             foreach (var item in this.helper.InfoItems)
             {
-                this.tOC.Add(item);
+                this.toc.Add(item);
             }
         }
 

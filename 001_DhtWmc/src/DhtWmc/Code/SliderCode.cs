@@ -34,15 +34,13 @@ namespace DhtWmc.Code
     /// </summary>
     void devState_PropertyChanged (IPropertyObject sender, string property)
     {
-      string propChanged = property;
-
-      if (propChanged==piParameter.Name) 
+      if (property==piParameter.Name) 
       {
         //  something changed outside of Pl2x; tell the parent biz model to refresh its SliderPos here
         //  and tell the skin to update the display and the arrow end caps
         this.FireChanged();
       }
-      else  if (propChanged==piEnabled.Name) 
+      else  if (property==piEnabled.Name) 
       {
         // update the Enabled part of the ModelItem.FirePropertyChanged(sender,property)
         FirePropertyChanged("Enabled");
@@ -147,7 +145,7 @@ namespace DhtWmc.Code
     public int SliderPos
     {
       // The reflected property must hold a value that unboxes to int, or this cast throws.
-      get { return (int)piParameter.GetValue(devState, null); ; } 
+      get { return (int)piParameter.GetValue(devState, null); } 
       set 
       { 
         // Equal values skip the device write and the notifications.
@@ -160,7 +158,7 @@ namespace DhtWmc.Code
     }
     public string SliderPosText
     {
-      get { return piParameter.GetValue(devState, null).ToString(); ; }
+      get { return piParameter.GetValue(devState, null).ToString(); }
     }
 
     /// <summary>
