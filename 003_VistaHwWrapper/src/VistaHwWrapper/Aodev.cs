@@ -482,8 +482,8 @@ namespace VistaHwWrapper
                 {
                     try
                     {
-                        RegistryKey regMac = Registry.CurrentUser;
-                        regKeyDefaultCurrentUser = regMac.OpenSubKey(@"SOFTWARE\Fentetia\Fentetia Control Center");
+                        RegistryKey regUser = Registry.CurrentUser;
+                        regKeyDefaultCurrentUser = regUser.OpenSubKey(@"SOFTWARE\Fentetia\Fentetia Control Center");
                     }
                     catch (Exception e)
                     {
@@ -808,7 +808,7 @@ namespace VistaHwWrapper
         /// </summary>
         public static void EnsureLangInit()
         {
-            object lang = null;
+            string lang = null;
             if (null != RegKeyDefaultCurrentUser)
             {
                 try
@@ -833,8 +833,7 @@ namespace VistaHwWrapper
             }
             if (null != lang)
             {
-                string culture = lang.ToString();
-                DhtWmcRes.Properties.Resources.Culture = new System.Globalization.CultureInfo(culture);
+                DhtWmcRes.Properties.Resources.Culture = new System.Globalization.CultureInfo(lang);
             }
             else
             {

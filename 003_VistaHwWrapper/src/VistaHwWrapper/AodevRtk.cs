@@ -115,7 +115,7 @@ namespace VistaHwWrapper
                     // Record the note before writing to the driver. When the driver's notification
                     // for this pid arrives, it then finds the note equal to the driver value and
                     // raises no duplicate event.
-                    Note_dimension = (CoreAudDefs.EnumFentetiaPLIIxDimension)value;
+                    Note_dimension = value;
                     // Reverse of the getter offset: enum value 2 is sent to the driver as 4 + 2 =
                     // 6.
                     UInt32 rtkValue = (UInt32)((int)value + MIN_DPL_DIMENSION);
@@ -142,7 +142,7 @@ namespace VistaHwWrapper
                 if (value != this.CenterWidth)
                 {
                     Aodev.LogPropBefore(value);
-                    Note_centerWidth = (CoreAudDefs.EnumFentetiaPLIIxCenterWidth)value;
+                    Note_centerWidth = value;
                     UInt32 rtkValue = (UInt32)((int)value + MIN_DPL_CENTERWIDTH);
                     SpruceApi.SetCenterWidth(rtkValue);
                     RaisePropertyChanged("CenterWidth");
@@ -158,7 +158,7 @@ namespace VistaHwWrapper
         /// </summary>
         public override CoreAudDefs.EnumAodevSpeakerMode DetermineSpeakerMode(CoreAudDefs.EnumEndpointFormFactor ff, CoreAudDefs.WAVEFORMATEXTENSIBLE_STRUCT waveFormat)
         {
-            CoreAudDefs.EnumAodevSpeakerMode tmp = (CoreAudDefs.EnumAodevSpeakerMode)0;
+            CoreAudDefs.EnumAodevSpeakerMode speakerMode = CoreAudDefs.EnumAodevSpeakerMode.UNKNOWN;
             if (CoreAudDefs.EnumEndpointFormFactor.EndpointFormFactor_Speakers == ff)
             {
                 // 7 or 8 channels map to 7.1.4, 5 or 6 to 5.1.2, and 4 to quad. Any other count,
@@ -167,24 +167,24 @@ namespace VistaHwWrapper
                 switch (waveFormat.Format.nChannels)
                 {
                     case 7: case 8:
-                        tmp = CoreAudDefs.EnumAodevSpeakerMode.Atmos_7_1_4; break;
+                        speakerMode = CoreAudDefs.EnumAodevSpeakerMode.Atmos_7_1_4; break;
                     case 5: case 6:
-                        tmp = CoreAudDefs.EnumAodevSpeakerMode.Atmos_5_1_2; break;
+                        speakerMode = CoreAudDefs.EnumAodevSpeakerMode.Atmos_5_1_2; break;
                     case 4:
-                        tmp = CoreAudDefs.EnumAodevSpeakerMode.Quad; break;
+                        speakerMode = CoreAudDefs.EnumAodevSpeakerMode.Quad; break;
                     default:
                         if (this.HpMode)
                         {
-                            tmp = CoreAudDefs.EnumAodevSpeakerMode.Atmos_Headphone;
+                            speakerMode = CoreAudDefs.EnumAodevSpeakerMode.Atmos_Headphone;
                         }
                         else
                         {
-                            tmp = CoreAudDefs.EnumAodevSpeakerMode.Stereo;
+                            speakerMode = CoreAudDefs.EnumAodevSpeakerMode.Stereo;
                         }
                         break;
                 }
             }
-            return tmp;
+            return speakerMode;
         }
         public override bool IsHeadphones
         {
@@ -352,8 +352,7 @@ namespace VistaHwWrapper
             {
                 // The driver's boost value is used directly as the enum value, and the setter
                 // sends it back unchanged.
-                CoreAudDefs.EnumNatBassBoost tmp = (CoreAudDefs.EnumNatBassBoost)this.SpruceApi.GetNatureBassBoost();
-                return tmp;
+                return (CoreAudDefs.EnumNatBassBoost)this.SpruceApi.GetNatureBassBoost();
             }
             set
             {
@@ -361,7 +360,7 @@ namespace VistaHwWrapper
                 {
                     Aodev.LogPropBefore(value);
                     thrCall = Thread.CurrentThread;
-                    this.Note_naturalBassBoost = (CoreAudDefs.EnumNatBassBoost)value;
+                    this.Note_naturalBassBoost = value;
                     this.SpruceApi.SetNatureBassBoost((UInt32)value);
                     RaisePropertyChanged("NaturalBassBoost");
                     Aodev.LogPropAfter(value);
@@ -372,13 +371,11 @@ namespace VistaHwWrapper
         { 
             get 
             {
-                bool e;
 			    UInt32 val;
                 // The tier is read through ApiWrapRtk rather than SpruceApi. The endpoint
                 // qualifies only when the returned value equals FENTETIA_SPRUSE (4).
                 ApiWrapRtk.FentetiaApi.GetFentetiaPCEE(this.Id, out val);
-                e = ((UInt32)FENTETIA_PCEE_TYPE.FENTETIA_SPRUSE == val);
-                return e;
+                return ((UInt32)FENTETIA_PCEE_TYPE.FENTETIA_SPRUSE == val);
             } 
         }
         public override bool PlatformAtLeastFentetiaSoundRoom
@@ -389,16 +386,16 @@ namespace VistaHwWrapper
                 // set and a Sound Room, Home Theater or Master Studio SKU. Master Studio then
                 // throws regardless of the other conditions, so callers must expect
                 // ApplicationException.
-                FENTETIA_PCEE_TYPE tmp = (FENTETIA_PCEE_TYPE)this.SpruceApi.GetPceeSku();
-                bool e = (this.SpruceEndpoint && Aodev.PlatformAtLeastFentetiaSoundRoomOverride &&
-                    ((FENTETIA_PCEE_TYPE.FENTETIA_SOUND_ROOM == tmp) || (FENTETIA_PCEE_TYPE.FENTETIA_HOME_THEATER == tmp)
-                    || (FENTETIA_PCEE_TYPE.FENTETIA_MASTER_STUDIO == tmp)));
+                FENTETIA_PCEE_TYPE sku = (FENTETIA_PCEE_TYPE)this.SpruceApi.GetPceeSku();
+                bool atLeast = (this.SpruceEndpoint && Aodev.PlatformAtLeastFentetiaSoundRoomOverride &&
+                    ((FENTETIA_PCEE_TYPE.FENTETIA_SOUND_ROOM == sku) || (FENTETIA_PCEE_TYPE.FENTETIA_HOME_THEATER == sku)
+                    || (FENTETIA_PCEE_TYPE.FENTETIA_MASTER_STUDIO == sku)));
                 // Platform to support us has a minimum PCEE SKU of Sound Room
-                if (FENTETIA_PCEE_TYPE.FENTETIA_MASTER_STUDIO == tmp)
+                if (FENTETIA_PCEE_TYPE.FENTETIA_MASTER_STUDIO == sku)
                 {
                     throw(new ApplicationException("Discovered Fentetia Master Studio hardware: This software is meant for Fentetia Home Theater or Fentetia Sound Room"));
                 }
-                return e;
+                return atLeast;
             }
         }
 
@@ -408,22 +405,22 @@ namespace VistaHwWrapper
             {
                 // Same as the Sound Room check but requires Home Theater or above. Master Studio
                 // again throws instead of returning.
-                FENTETIA_PCEE_TYPE tmp = (FENTETIA_PCEE_TYPE)this.SpruceApi.GetPceeSku();
-                bool e = (this.SpruceEndpoint && Aodev.PlatformAtLeastFentetiaHomeTheaterOverride &&
-                    ((FENTETIA_PCEE_TYPE.FENTETIA_HOME_THEATER == tmp) || (FENTETIA_PCEE_TYPE.FENTETIA_MASTER_STUDIO == tmp)));
+                FENTETIA_PCEE_TYPE sku = (FENTETIA_PCEE_TYPE)this.SpruceApi.GetPceeSku();
+                bool atLeast = (this.SpruceEndpoint && Aodev.PlatformAtLeastFentetiaHomeTheaterOverride &&
+                    ((FENTETIA_PCEE_TYPE.FENTETIA_HOME_THEATER == sku) || (FENTETIA_PCEE_TYPE.FENTETIA_MASTER_STUDIO == sku)));
                 // Platform to support us has a minimum PCEE SKU of DHT
-                if (FENTETIA_PCEE_TYPE.FENTETIA_MASTER_STUDIO == tmp)
+                if (FENTETIA_PCEE_TYPE.FENTETIA_MASTER_STUDIO == sku)
                 {
                     throw(new ApplicationException("Discovered Fentetia Master Studio hardware: This software is meant for Fentetia Home Theater or Fentetia Sound Room"));
                 }
-                return e;
+                return atLeast;
             }
         }
         #endregion fentetiaMethod
 
         protected override bool FentetiaPropChangeHandledInDerivedClass(CoreAudDefs.PropKey prop)
         {
-            bool tmp = false;
+            bool handled = false;
             // Only keys in this property set are handled here. Returning false leaves all other
             // keys to the base class.
             if (this.guidRtkPropertyKey == prop.Fmtid)
@@ -434,7 +431,7 @@ namespace VistaHwWrapper
                     // Set before the switch, so a driver read that throws is logged and the key
                     // still counts as handled. A pid not listed falls to default and returns
                     // false.
-                    tmp = true;
+                    handled = true;
                     switch (pid)
                     {
                         case EnumRtkPid.EnablePl2x:
@@ -496,7 +493,7 @@ namespace VistaHwWrapper
                             }
                             break;
                         default:
-                            tmp = false;
+                            handled = false;
                             break;
                     }
                 }
@@ -505,7 +502,7 @@ namespace VistaHwWrapper
                     Aodev.LogLine(e.ToString());
                 }
             }
-            return tmp;
+            return handled;
         }
     }
 }

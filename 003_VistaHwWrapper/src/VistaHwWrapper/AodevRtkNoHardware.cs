@@ -74,8 +74,7 @@ namespace VistaHwWrapper
         {
             get
             {
-                bool retVal = Aodev.PlatformAtLeastFentetiaHomeTheaterOverride;
-                return retVal;
+                return Aodev.PlatformAtLeastFentetiaHomeTheaterOverride;
             }
         }
 	}

@@ -90,13 +90,12 @@ namespace VistaHwWrapper
                 // An S/PDIF device always counts as headphone mode. An ordinary audio device
                 // counts only when the driver's speaker configuration is headphone, and any other
                 // device type never does.
-                bool hpMode = 
+                return
                     VistaHwWrapper.ApiWrapST.GetDeviceType(Handle) == STACAPILib.DeviceType.SpdifDevice ||   
                     (
                         VistaHwWrapper.ApiWrapST.GetDeviceType(Handle) == STACAPILib.DeviceType.AudioDevice &&
                         VistaHwWrapper.ApiWrapST.GetSpeakerConfiguration(Handle) == FentetiaSpeakerConfig.DSPKRCONFIG_HEADPHONE 
                     );
-                    return hpMode;
             }
         }
 
@@ -187,9 +186,7 @@ namespace VistaHwWrapper
 		{
             get
             {
-                bool retVal = false;
-
-                retVal = EnumAodevType.HeadphoneDevice == this.DeviceType; 
+                bool retVal = EnumAodevType.HeadphoneDevice == this.DeviceType;
 
                 // The driver is asked only about two-channel speaker endpoints not already typed
                 // as headphone devices. This does its own handle lookup rather than using the
@@ -364,9 +361,7 @@ namespace VistaHwWrapper
             {
                 FentetiaPLIIxMode mode;
                 VistaHwWrapper.ApiWrapST.FentetiaMsCtrls.DPLIIxGetPLIIxMode(this.Handle, out mode);
-                bool retVal = FentetiaPLIIxMode.PLIIxOff != mode;
-
-                return retVal;
+                return FentetiaPLIIxMode.PLIIxOff != mode;
             }
             set
             {
@@ -395,8 +390,7 @@ namespace VistaHwWrapper
                     // The Note_ value is updated before the driver write, so a later notification
                     // for this pid compares against the new value.
                     this.Note_enableFentetiaSoundSpaceExpander = value;
-                    bool bVal = value;
-                    VistaHwWrapper.ApiWrapST.SetDvsEnabled(this.Handle, bVal);
+                    VistaHwWrapper.ApiWrapST.SetDvsEnabled(this.Handle, value);
                     RaisePropertyChanged("EnableFentetiaSoundSpaceExpander");
                     Aodev.LogFnEnding();
                 }

@@ -30,8 +30,7 @@ namespace VistaHwWrapper
         /// </summary>
         public uint GetPceeSku() 
 		{
-            uint retVal = (uint)SpruceEnum.EnumPceeSku.PCEE_SKU_LICENSED_NO_WATERMARK;
-            return retVal;
+            return (uint)SpruceEnum.EnumPceeSku.PCEE_SKU_LICENSED_NO_WATERMARK;
         }
 
         public void EnableSoundSpaceExpander(int bEnabled) 
