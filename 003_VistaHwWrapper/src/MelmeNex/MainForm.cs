@@ -264,8 +264,7 @@ namespace MelmeNex
         private void MainForm_MouseMove(object sender, MouseEventArgs e)
         {
             var ctrls = this.frmControls as MainFormCtrls;
-            bool bHandled = false;
-            bHandled = ctrls.MouseMoveInLinkLabel(sender, e);
+            bool bHandled = ctrls.MouseMoveInLinkLabel(sender, e);
             if (!bHandled)
             {
                 Cursor = Cursors.Arrow;
@@ -283,11 +282,8 @@ namespace MelmeNex
                 bHandled = ctrls.MouseMoveMe(sender, e);
                 if (bHandled)
                 {
-                    var newMouseX = e.X;
-                    var newMouseY = e.Y;
-
-                    mMouseLeft = newMouseX;
-                    mMouseTop = newMouseY;
+                    mMouseLeft = e.X;
+                    mMouseTop = e.Y;
                 }
             }
 

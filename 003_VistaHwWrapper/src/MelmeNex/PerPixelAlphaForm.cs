@@ -32,8 +32,7 @@ namespace MelmeNex
             // there must be no border or caption drawn by the system.
             FormBorderStyle = FormBorderStyle.None;
 
-            bool bAero = false;
-            bAero = Win32.DwmIsCompositionEnabled();
+            bool bAero = Win32.DwmIsCompositionEnabled();
             // If desktop composition is off, ask for it and read the state again.
             if (!bAero)
             {

@@ -307,8 +307,7 @@ namespace MelmeNex
                 {
                     LogLine("Found tray process");
 
-                    var p = process;
-                    p.Kill();
+                    process.Kill();
                 }
             }
         }

@@ -306,9 +306,9 @@ namespace Zentalia.GenericControls
             // The track holds one span per value, as GetSliderPosition reads it, and the thumb goes
             // to the middle of its value's span. Example with margins 0..179 and range 0..6: width
             // 180, step 180/7 = 25.7. Value 3 gives (int)(25.7*3) + (int)12.9 = 89.
-            var v1 = (double)width / (double)(rangeMax + 1);
-            var left = (int)(v1 * v) + (int)mTrackballLeft;
-            left += (int)(v1 / 2.0f);              // plus the radius of the slider image
+            var step = (double)width / (double)(rangeMax + 1);
+            var left = (int)(step * v) + mTrackballLeft;
+            left += (int)(step / 2.0f);              // plus the radius of the slider image
             if (left < mTrackballLeft)
                 left = mTrackballLeft;
 
@@ -331,24 +331,23 @@ namespace Zentalia.GenericControls
 
             int left = sliderImage.Left;
 
-            left = Math.Min(left, (int)mTrackballRight);
-            left = Math.Max(left, (int)mTrackballLeft);
+            left = Math.Min(left, mTrackballRight);
+            left = Math.Max(left, mTrackballLeft);
 
             int width = mTrackballRight - mTrackballLeft + 1;
             // Returns -1 when the right margin is left of the left margin.
             if (width <= 0)
                 return -1;
 
-            double percentInt = (double)(left - mTrackballLeft) / (double)width;
+            double fraction = (double)(left - mTrackballLeft) / (double)width;
             // The ratio is capped at 0.99, then anything above 0.95 is set to 1.0, so the last few
             // pixels all read as the same value.
-            percentInt = Math.Min(0.99, percentInt);
+            fraction = Math.Min(0.99, fraction);
 
-            if (percentInt > 0.95)
-                percentInt = 1.0f;
+            if (fraction > 0.95)
+                fraction = 1.0f;
 
-            var value = Math.Min(mMaximum, Math.Max(mMinimum, mMinimum + (int)(percentInt * range)));
-            return (value);
+            return Math.Min(mMaximum, Math.Max(mMinimum, mMinimum + (int)(fraction * range)));
         }
 
         // Slider Scale position functions
